@@ -1,0 +1,11 @@
+namespace Galnodex.Colorado
+{
+    enum iGoogleUserPrefType
+    {
+        upstring,
+        upbool,
+        upenum,
+        uphidden,
+        uplist
+    }
+}

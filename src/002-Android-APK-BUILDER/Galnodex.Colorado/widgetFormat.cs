@@ -1,0 +1,10 @@
+namespace Galnodex.Colorado
+{
+    enum widgetFormat
+    {
+        opera,
+        igoogle,
+        uwa,
+        unvalid
+    }
+}
