@@ -260,11 +260,11 @@ namespace Galnodex.Colorado
             }
 
             // delete mac os x directory, if it exists
-            if (Directory.Exists(myWorkDir + "\\__MACOSX"))
-                Directory.Delete(myWorkDir + "\\__MACOSX", true);
+            if (Directory.Exists(Path.Combine(myWorkDir, "__MACOSX")))
+                Directory.Delete(Path.Combine(myWorkDir, "__MACOSX"), true);
 
             // reorder directory, if the widget is packed in an other diectory
-            if (!File.Exists(myWorkDir + "\\config.xml"))
+            if (!File.Exists(Path.Combine(myWorkDir, "config.xml")))
             {
                 dirReorder();
                 jsFiles = getFiles(myWorkDir, "js", SearchOption.TopDirectoryOnly);
@@ -283,7 +283,7 @@ namespace Galnodex.Colorado
             // -- convert; config ----
             // load
             XmlDocument doc = new XmlDocument();
-            if (!loadXML(myWorkDir + "\\config.xml", ref doc))
+            if (!loadXML(Path.Combine(myWorkDir, "config.xml"), ref doc))
                 throw new Exception("Can´t load the XML configuration file. Please check that config.xml is well-formed.");
 
             // save old xml config
@@ -331,7 +331,7 @@ namespace Galnodex.Colorado
                 addOperaFeature(ref doc);
             
             // save
-            if (!saveXML(myWorkDir + "\\config.xml", doc))
+            if (!saveXML(Path.Combine(myWorkDir, "config.xml"), doc))
                 throw new Exception("Can´t save the XML configuration file. Please check that config.xml isn´t read-only.");
 
             // add wookie proxify to XmlHttpRequest webruntimes
@@ -347,7 +347,7 @@ namespace Galnodex.Colorado
             // found a new nest -> try again searching the config.xml
             DirectoryInfo dir = new DirectoryInfo(myWorkDir);
             if ((dir.GetDirectories().Length != 1) ||
-                (File.Exists(dir.GetDirectories()[0].FullName + "\\config.xml")))
+                (File.Exists(Path.Combine(dir.GetDirectories()[0].FullName, "config.xml"))))
                 throw new Exception("Invalid widget package! Please check that the config.xml is correctly included.");
 
             recFileCopy(dir.GetDirectories()[0].FullName, myWorkDir);
@@ -899,32 +899,32 @@ namespace Galnodex.Colorado
 
             // -- operaPreferences ----
             // add operaPreferences.js
-            if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\operaPreferences.js"))
+            if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "operaPreferences.js")))
                 throw new Exception("Can´t find the necessary operaPreferences.js file. Please check that the program settings are right and operaPreferences.js exists.");
             
-            File.Copy(Properties.Settings.Default.IncludeDir + "\\operaPreferences.js", myWorkDir + "\\operaPreferences.js");
+            File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "operaPreferences.js"), Path.Combine(myWorkDir, "operaPreferences.js"));
 
             // add Wookie preferences special adaptation
             if (Properties.Settings.Default.WookieAdaptation)
             {
-                string filecontent = File.ReadAllText(myWorkDir + "\\operaPreferences.js");
+                string filecontent = File.ReadAllText(Path.Combine(myWorkDir, "operaPreferences.js"));
                 filecontent = filecontent.Replace("widget.", "widget.wookie");
-                File.WriteAllText(myWorkDir + "\\operaPreferences.js", filecontent);
+                File.WriteAllText(Path.Combine(myWorkDir, "operaPreferences.js"), filecontent);
             }
 
             // add operaShowNotification.js
-            if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\operaShowNotification.js"))
+            if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "operaShowNotification.js")))
                 throw new Exception("Can´t find the necessary operaShowNotification.js file. Please check that the program settings are right and operaShowNotification.js exists.");
 
-            File.Copy(Properties.Settings.Default.IncludeDir + "\\operaShowNotification.js", myWorkDir + "\\operaShowNotification.js");
+            File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "operaShowNotification.js"), Path.Combine(myWorkDir, "operaShowNotification.js"));
 
             // silent mode: add operaSilentCompatibility.js
             if (silentmode)
             {
-                if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\operaSilentCompatibility.js"))
+                if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "operaSilentCompatibility.js")))
                     throw new Exception("Can´t find the necessary operaSilentCompatibility.js file. Please check that the program settings are right and operaSilentCompatibility.js exists.");
 
-                File.Copy(Properties.Settings.Default.IncludeDir + "\\operaSilentCompatibility.js", myWorkDir + "\\operaSilentCompatibility.js");
+                File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "operaSilentCompatibility.js"), Path.Combine(myWorkDir, "operaSilentCompatibility.js"));
             }
 
             // add reference in html
@@ -993,10 +993,10 @@ namespace Galnodex.Colorado
             if (widgetMode)
             {
                 // find
-                if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\operaWidgetMode.js"))
+                if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "operaWidgetMode.js")))
                     throw new Exception("Can´t find the necessary operaWidgetMode.js file. Please check that the program settings are right and operaWidgetMode.js exists.");
                 
-                File.Copy(Properties.Settings.Default.IncludeDir + "\\operaWidgetMode.js", myWorkDir + "\\operaWidgetMode.js");
+                File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "operaWidgetMode.js"), Path.Combine(myWorkDir, "operaWidgetMode.js"));
                 
                 foreach (string htmFile in htmlFiles)
                 {
@@ -1765,11 +1765,11 @@ namespace Galnodex.Colorado
                 File.WriteAllText(htmlFiles[0], text);
 
                 // copy UWA_Opera_Mootools.js modification
-                if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\operaUWA\\UWA_Opera_Mootools.js"))
+                if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "operaUWA", "UWA_Opera_Mootools.js")))
                     throw new Exception("Can´t find the necessary UWA_Opera_Mootools.js file. Please check that the program settings are right and UWA_Opera_Mootools.js exists.");
 
-                File.Copy(Properties.Settings.Default.IncludeDir + "\\operaUWA\\UWA_Opera_Mootools.js", myWorkDir + "\\UWA_Opera_Mootools.js");
-                text = File.ReadAllText(myWorkDir + "\\UWA_Opera_Mootools.js");
+                File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "operaUWA", "UWA_Opera_Mootools.js"), Path.Combine(myWorkDir, "UWA_Opera_Mootools.js"));
+                text = File.ReadAllText(Path.Combine(myWorkDir, "UWA_Opera_Mootools.js"));
 
                 // wookie adaption -> exchange widget.preferenceForKey -> widget.wookiepreferenceForKey
                 if (Properties.Settings.Default.WookieAdaptation)
@@ -1783,10 +1783,10 @@ namespace Galnodex.Colorado
                 }
 
                 // save
-                string filecontent = File.ReadAllText(myWorkDir + "\\operaPreferences.js");
+                string filecontent = File.ReadAllText(Path.Combine(myWorkDir, "operaPreferences.js"));
                 filecontent += "\r\nwidget.openURL = function (url) {return window.open(url);}";
-                File.WriteAllText(myWorkDir + "\\operaPreferences.js", filecontent);
-                File.WriteAllText(myWorkDir + "\\UWA_Opera_Mootools.js", text);
+                File.WriteAllText(Path.Combine(myWorkDir, "operaPreferences.js"), filecontent);
+                File.WriteAllText(Path.Combine(myWorkDir, "UWA_Opera_Mootools.js"), text);
             }
             // UWA_Opera_Alone.js
             else
@@ -1801,11 +1801,11 @@ namespace Galnodex.Colorado
                 File.WriteAllText(htmlFiles[0], text);
 
                 // copy UWA_Opera_Alone.js modification
-                if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\operaUWA\\UWA_Opera_Alone.js"))
+                if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "operaUWA", "UWA_Opera_Alone.js")))
                     throw new Exception("Can´t find the necessary UWA_Opera_Alone.js file. Please check that the program settings are right and UWA_Opera_Alone.js exists.");
 
-                File.Copy(Properties.Settings.Default.IncludeDir + "\\operaUWA\\UWA_Opera_Alone.js", myWorkDir + "\\UWA_Opera_Alone.js");
-                text = File.ReadAllText(myWorkDir + "\\UWA_Opera_Alone.js");
+                File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "operaUWA", "UWA_Opera_Alone.js"), Path.Combine(myWorkDir, "UWA_Opera_Alone.js"));
+                text = File.ReadAllText(Path.Combine(myWorkDir, "UWA_Opera_Alone.js"));
 
                 // wookie adaption -> exchange widget.preferenceForKey -> widget.wookiepreferenceForKey
                 if (Properties.Settings.Default.WookieAdaptation)
@@ -1819,10 +1819,10 @@ namespace Galnodex.Colorado
                 }
 
                 // save
-                string filecontent = File.ReadAllText(myWorkDir + "\\operaPreferences.js");
+                string filecontent = File.ReadAllText(Path.Combine(myWorkDir, "operaPreferences.js"));
                 filecontent += "\r\nwidget.openURL = function (url) {return window.open(url);}";
-                File.WriteAllText(myWorkDir + "\\operaPreferences.js", filecontent);
-                File.WriteAllText(myWorkDir + "\\UWA_Opera_Alone.js", text);
+                File.WriteAllText(Path.Combine(myWorkDir, "operaPreferences.js"), filecontent);
+                File.WriteAllText(Path.Combine(myWorkDir, "UWA_Opera_Alone.js"), text);
             }
         }
 

@@ -120,6 +120,12 @@ namespace Galnodex.Colorado
             }
         }
 
+        // adding an empty element with name and namespace to a node, with attributes by namespace
+        internal void addElem(ref XmlDocument doc, XmlNode parentNode, string nodeName, string ns, string prefix, Dictionary<string, string> attrList)
+        {
+            addElem(ref doc, parentNode, nodeName, ns, prefix, attrList, string.Empty);
+        }
+
         // adding an element with name and namespace to a node, with attributes by namespace
         internal void addElem(ref XmlDocument doc, XmlNode parentNode, string nodeName, string ns, string prefix, Dictionary<string, string> attrList, string value)
         {

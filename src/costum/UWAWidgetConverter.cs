@@ -101,11 +101,11 @@ namespace Galnodex.Colorado
             localizeUWA(source);
 
             // writing converted widget source to workdir
-            if (!saveXML(myWorkDir + "\\config.xml", config))
+            if (!saveXML(Path.Combine(myWorkDir, "config.xml"), config))
             {
                 throw new Exception("Can´t save the config xml file.");
             }
-            if (!saveHTML(myWorkDir + "\\index.html", source))
+            if (!saveHTML(Path.Combine(myWorkDir, "index.html"), source))
             {
                 throw new Exception("Can´t save the index html file.");
             }
@@ -238,13 +238,13 @@ namespace Galnodex.Colorado
         private void addStandaloneCSS(ref HtmlDocument doc)
         {
             // check include-directory
-            if(!File.Exists(Properties.Settings.Default.IncludeDir + "\\uwaStandalone.css"))
+            if(!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "uwaStandalone.css")))
             {
                 throw new Exception("Can´t find the necessary uwaStandalone.css file. Please check that the program settings are right and uwaStandalone.css exists.");
             }
 
             // coping the standalone css file to the project
-            File.Copy(Properties.Settings.Default.IncludeDir + "\\uwaStandalone.css", myWorkDir + "\\style.css");
+            File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "uwaStandalone.css"), Path.Combine(myWorkDir, "style.css"));
 
             // change the de uwa css file link to the standalone css file
             if (doc.DocumentNode.SelectNodes("//link [@rel='stylesheet' and @type='text/css' and @href='http://www.netvibes.com/themes/uwa/style.css']") == null)
@@ -271,13 +271,13 @@ namespace Galnodex.Colorado
         private void addStandaloneJS(ref HtmlDocument doc)
         {
             // check include-directory
-            if (!File.Exists(Properties.Settings.Default.IncludeDir + "\\uwaStandalone.js"))
+            if (!File.Exists(Path.Combine(Properties.Settings.Default.IncludeDir, "uwaStandalone.js")))
             {
                 throw new Exception("Can´t find the necessary uwaStandalone.js file. Please check that the program settings are right and uwaStandalone.js exists.");
             }
 
             // coping the replacement file to the project
-            File.Copy(Properties.Settings.Default.IncludeDir + "\\uwaStandalone.js", myWorkDir + "\\load.js");
+            File.Copy(Path.Combine(Properties.Settings.Default.IncludeDir, "uwaStandalone.js"), Path.Combine(myWorkDir, "load.js"));
 
             // replacing the uwa load.js file link to the standalone js file
             if (doc.DocumentNode.SelectNodes("//script [@type='text/javascript' and @src='http://www.netvibes.com/js/UWA/load.js.php?env=Standalone']") == null)
@@ -358,11 +358,11 @@ namespace Galnodex.Colorado
                         }
 
                         // create locales folder and write load.js to it
-                        System.IO.Directory.CreateDirectory(myWorkDir + "\\locales\\" + lang[0]);
+                        System.IO.Directory.CreateDirectory(Path.Combine(myWorkDir, "locales", lang[0]));
 
-                        string iscript = System.IO.File.ReadAllText(myWorkDir + "\\load.js");
+                        string iscript = System.IO.File.ReadAllText(Path.Combine(myWorkDir, "load.js"));
                         iscript = iscript.Replace("this.lang=\"en_US\";this.locale=\"us\";", "this.lang=\"" + lang[1] + "\";this.locale=\"" + lang[2] + "\";");
-                        System.IO.File.WriteAllText(myWorkDir + "\\locales\\" + lang[0] + "\\load.js", iscript);
+                        System.IO.File.WriteAllText(Path.Combine(myWorkDir, "locales", lang[0], "load.js"), iscript);
                     }
                 }
             }
@@ -372,12 +372,12 @@ namespace Galnodex.Colorado
         private void addWookieProxy()
         {
             // add the helper variable for the proxy request
-            string iscript = System.IO.File.ReadAllText(myWorkDir + "\\load.js");
+            string iscript = System.IO.File.ReadAllText(Path.Combine(myWorkDir, "load.js"));
             iscript = iscript.Replace("var NV_PATH = \"http:\\/\\/www.netvibes.com\\/\";", "var W3C_proxyUrl=widget.proxyUrl;\r\nvar W3C_instanceid_key=widget.instanceid_key;\r\nvar NV_PATH = \"http:\\/\\/www.netvibes.com\\/\";");
 
             iscript = iscript.Replace("switch(f.type)", "a=W3C_proxyUrl+\"?instanceid_key=\"+W3C_instanceid_key+\"&url=\"+a;switch(f.type)");
 
-            System.IO.File.WriteAllText(myWorkDir + "\\load.js", iscript);
+            System.IO.File.WriteAllText(Path.Combine(myWorkDir, "load.js"), iscript);
         }
     }
 }

@@ -32,14 +32,14 @@ namespace Galnodex.Colorado
                 now = now.Replace(':', '-');
                 now = now.Replace(' ', '_');                
                 
-                string[] split = path.Split("\\".ToCharArray());
+                string[] split = path.Split(Path.DirectorySeparatorChar);
                 if (split[split.Length - 1].Length > Properties.Settings.Default.WorkDirNameLength)
                 {
-                    currWorkingDir = Properties.Settings.Default.WorkingDir + "\\" + split[split.Length - 1].Remove(Properties.Settings.Default.WorkDirNameLength) + "_" + now;
+                    currWorkingDir = Path.Combine(Properties.Settings.Default.WorkingDir, split[split.Length - 1].Remove(Properties.Settings.Default.WorkDirNameLength) + "_" + now);
                 }
                 else
                 {
-                    currWorkingDir = Properties.Settings.Default.WorkingDir + "\\" + split[split.Length - 1] + "_" + now;
+                    currWorkingDir = Path.Combine(Properties.Settings.Default.WorkingDir, split[split.Length - 1] + "_" + now);
                 }
                 Directory.CreateDirectory(currWorkingDir);
 
@@ -120,14 +120,14 @@ namespace Galnodex.Colorado
                     now = now.Replace(':', '-');
                     now = now.Replace(' ', '_');                    
 
-                    string[] split = widget.Split("\\".ToCharArray());
+                    string[] split = widget.Split(Path.DirectorySeparatorChar);
                     if (split[split.Length - 1].Length > Properties.Settings.Default.WorkDirNameLength)
                     {
-                        currWorkingDir = Properties.Settings.Default.WorkingDir + "\\" + split[split.Length - 1].Remove(Properties.Settings.Default.WorkDirNameLength) + "_" + now;
+                        currWorkingDir = Path.Combine(Properties.Settings.Default.WorkingDir, split[split.Length - 1].Remove(Properties.Settings.Default.WorkDirNameLength) + "_" + now);
                     }
                     else
                     {
-                        currWorkingDir = Properties.Settings.Default.WorkingDir + "\\" + split[split.Length - 1] + "_" + now;
+                        currWorkingDir = Path.Combine(Properties.Settings.Default.WorkingDir, split[split.Length - 1] + "_" + now);
                     }
                     Directory.CreateDirectory(currWorkingDir);
 
@@ -174,16 +174,16 @@ namespace Galnodex.Colorado
                         {
                             ConvertFinish convFin = new ConvertFinish();
                             string zipoutputfilename = convFin.finishConversion(currWorkingDir, split[split.Length - 1]);
-                            if (File.Exists(outputpath + "\\" + zipoutputfilename))
+                            if (File.Exists(Path.Combine(outputpath, zipoutputfilename)))
                             {
                                 if (overwrite)
                                 {
-                                    File.Copy(currWorkingDir + "\\" + zipoutputfilename, outputpath + "\\" + zipoutputfilename, true);
+                                    File.Copy(Path.Combine(currWorkingDir, zipoutputfilename), Path.Combine(outputpath, zipoutputfilename), true);
                                 }
                             }
                             else
                             {
-                                File.Copy(currWorkingDir + "\\" + zipoutputfilename, outputpath + "\\" + zipoutputfilename);
+                                File.Copy(Path.Combine(currWorkingDir, zipoutputfilename), Path.Combine(outputpath, zipoutputfilename));
                             }
 
                             log = log + "Successfully converted.\r\n";
@@ -215,7 +215,7 @@ namespace Galnodex.Colorado
 
             try
             {
-                File.WriteAllText(outputpath + "\\log.txt", log);
+                File.WriteAllText(Path.Combine(outputpath, "log.txt"), log);
             }
             catch
             {

@@ -16,17 +16,17 @@ namespace Galnodex.Colorado
             string currdir = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             
             
-            string[] directoryarr = currdir.Split("\\".ToCharArray());
+            string[] directoryarr = currdir.Split(System.IO.Path.DirectorySeparatorChar);
             currdir = string.Empty;
 
             foreach (string directory in directoryarr)
             {
-                currdir = currdir + directory + "\\";
+                currdir = currdir + directory + System.IO.Path.DirectorySeparatorChar;
             }
                         
             Properties.Settings.Default.IncludeDir = currdir+"resources";
             Properties.Settings.Default.WorkDirNameLength = 20;
-            Properties.Settings.Default.WorkingDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString() + "\\WidgetConverter\\WorkingDir";
+            Properties.Settings.Default.WorkingDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString(), "WidgetConverter", "WorkingDir");
             
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

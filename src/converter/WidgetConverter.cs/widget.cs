@@ -419,7 +419,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             // Widget-File-Name
             if (doc.GetElementsByTagName("widgetfile").Count > 0 && doc.GetElementsByTagName("widgetfile")[0].ChildNodes.Count > 0)
             {
-                htmlDoc.Load(myConverter.myWorkDir + "\\" + doc.GetElementsByTagName("widgetfile")[0].FirstChild.Value);
+                htmlDoc.Load(Path.Combine(myConverter.myWorkDir, doc.GetElementsByTagName("widgetfile")[0].FirstChild.Value));
                 if (htmlDoc.Encoding == Encoding.UTF8)
                 {
                     this.myContent = new content(doc.GetElementsByTagName("widgetfile")[0].FirstChild.Value);
@@ -431,7 +431,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             }
             else
             {
-                htmlDoc.Load(myConverter.myWorkDir + "\\index.html");
+                htmlDoc.Load(Path.Combine(myConverter.myWorkDir, "index.html"));
                 if (htmlDoc.Encoding != Encoding.UTF8)
                 {
                     this.myContent = new content("index.html", string.Empty, htmlDoc.Encoding.WebName);
@@ -877,7 +877,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 {
                     int tFilenameH = 0;
                     int tFilenameW = 0;
-                    if (myConverter.getImgSize(myConverter.defaultLocale.Folder + "\\" + thumbnailFilename, ref tFilenameW, ref tFilenameH))
+                    if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, thumbnailFilename), ref tFilenameW, ref tFilenameH))
                     {
                         icon tmpIcon2 = new icon(thumbnailFilename, tFilenameW, tFilenameH);
                         this.iconList.Add(tmpIcon2);
@@ -902,7 +902,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                     {
                         int iconH = 0;
                         int iconW = 0;
-                        if (myConverter.getImgSize(myConverter.defaultLocale.Folder + "\\" + iconFilename, ref iconW, ref iconH))
+                        if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, iconFilename), ref iconW, ref iconH))
                         {
                             icon tmpIcon2 = new icon(iconFilename, iconW, iconH);
                             this.iconList.Add(tmpIcon2);
@@ -1158,7 +1158,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 MemoryStream ms = new MemoryStream(bytes, 0, bytes.Length);
                 ms.Write(bytes, 0, bytes.Length);
                 System.Drawing.Image image = System.Drawing.Image.FromStream(ms, true);
-                image.Save(myConverter.defaultLocale.Folder + "\\igIconImage." + type);
+                image.Save(Path.Combine(myConverter.defaultLocale.Folder, "igIconImage." + type));
             }
             catch
             {
@@ -1168,7 +1168,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
 
             int tFilenameH = 0;
             int tFilenameW = 0;
-            if (myConverter.getImgSize(myConverter.defaultLocale.Folder + "\\igIconImage." + type, ref tFilenameW, ref tFilenameH))
+            if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, "igIconImage." + type), ref tFilenameW, ref tFilenameH))
             {
                 icon tmpIcon = new icon("igIconImage." + type, tFilenameW, tFilenameH);
                 this.iconList.Add(tmpIcon);
@@ -1356,12 +1356,12 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                     {
                         string iconurl = links.Attributes["href"].Value;
                         string iconFilename = iconurl.Split('/')[iconurl.Split('/').Length - 1];
-                        if (!downloadFile(iconurl, myConverter.myWorkDir + '\\' + iconFilename))
+                        if (!downloadFile(iconurl, Path.Combine(myConverter.myWorkDir, iconFilename)))
                         {
                             throw new Exception(downloadErrorText + iconurl);
                         }
 
-                        if (myConverter.getImgSize(myConverter.myWorkDir + '\\' + iconFilename, ref tmpIconInt, ref tmpIconHeight))
+                        if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, iconFilename), ref tmpIconInt, ref tmpIconHeight))
                         {
                             this.iconList.Add(new icon(iconFilename, tmpIconInt, tmpIconHeight));
                         }
@@ -1376,12 +1376,12 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                     {
                         string iconurl = links.Attributes["href"].Value;
                         string iconFilename = iconurl.Split('/')[iconurl.Split('/').Length - 1];
-                        if (!downloadFile(iconurl, myConverter.myWorkDir + '\\' + iconFilename))
+                        if (!downloadFile(iconurl, Path.Combine(myConverter.myWorkDir, iconFilename)))
                         {
                             throw new Exception(downloadErrorText + iconurl);
                         }
 
-                        if (myConverter.getImgSize(myConverter.myWorkDir + '\\' + iconFilename, ref tmpIconInt, ref tmpIconHeight))
+                        if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, iconFilename), ref tmpIconInt, ref tmpIconHeight))
                         {
                             this.iconList.Add(new icon(iconFilename, tmpIconInt, tmpIconHeight));
                         }
@@ -1455,12 +1455,12 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                             int thumbW = 0;
                             string thumburl = oneNode.Attributes["href"].Value;
                             string thumbname = thumburl.Split('/')[thumburl.Split('/').Length - 1];
-                            if (!downloadFile(thumburl, myConverter.myWorkDir + '\\' + thumbname))
+                            if (!downloadFile(thumburl, Path.Combine(myConverter.myWorkDir, thumbname)))
                             {
                                 throw new Exception(downloadErrorText + thumburl);
                             }
 
-                            if (!myConverter.getImgSize(myConverter.myWorkDir + '\\' + thumbname, ref thumbW, ref thumbH))
+                            if (!myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, thumbname), ref thumbW, ref thumbH))
                             {
                                 continue;
                             }
@@ -1482,12 +1482,12 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                             int screenW = 0;
                             string screenurl = oneNode.Attributes["href"].Value;
                             string screenname = screenurl.Split('/')[screenurl.Split('/').Length - 1];
-                            if (!downloadFile(screenurl, myConverter.myWorkDir + '\\' + screenname))
+                            if (!downloadFile(screenurl, Path.Combine(myConverter.myWorkDir, screenname)))
                             {
                                 throw new Exception(downloadErrorText + screenurl);
                             }
 
-                            if (myConverter.getImgSize(myConverter.myWorkDir + '\\' + screenname, ref screenW, ref screenH))
+                            if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, screenname), ref screenW, ref screenH))
                             {
                                 myConverter.screenFilename = screenname;
                             }

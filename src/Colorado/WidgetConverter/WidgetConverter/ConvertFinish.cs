@@ -15,7 +15,7 @@ namespace Galnodex.Colorado {
 			subname += "wgt";
 			using (ZipFile zipfile = new ZipFile()) {
 				zipfile.AddDirectory(myWorkDir);
-				zipfile.Save(myWorkDir+"\\"+subname);
+				zipfile.Save(System.IO.Path.Combine(myWorkDir, subname));
 			}
 			return subname;
 		}

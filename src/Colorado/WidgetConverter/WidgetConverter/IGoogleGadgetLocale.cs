@@ -131,10 +131,10 @@ namespace Galnodex.Colorado {
 			this.folder = workDir;
 			if(this.lang != "ALL") {
 				if(this.country != "ALL") {
-					this.folder += ("\\locales\\" + this.lang + "-" + this.country);
+					this.folder = Path.Combine(this.folder, "locales", this.lang + "-" + this.country);
 				}
 				else {
-					this.folder += ("\\locales\\" + this.lang);
+					this.folder = Path.Combine(this.folder, "locales", this.lang);
 				}
 			}
 		}

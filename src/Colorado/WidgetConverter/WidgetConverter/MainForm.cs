@@ -149,7 +149,7 @@ namespace Galnodex.Colorado {
 		}
 		private void button2_Click(object sender, EventArgs e) {
 			this.path = this.textBox1.Text;
-			this.path = this.path.Replace('/', '\\');
+			this.path = this.path.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
 			try  {
 				this.prepareAndConvert();
 			}

@@ -113,57 +113,57 @@ namespace Galnodex.Colorado
             //copy necessary files
             if (settingsPageNecessary)
             {
-                if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleSettingsButton.png"))
+                if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleSettingsButton.png")))
                 {
                     throw new Exception("Can´t find the necessary iGoogleSettingsButton.png file. " +
                         "Please check that the program settings are right and iGoogleSettingsButton.png exists.");
                 }
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleSettingsButton.png",
-                    myWorkDir + "\\iGoogleSettingsButton.png");
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleSettingsButton.png"),
+                    Path.Combine(myWorkDir, "iGoogleSettingsButton.png"));
             }
-            if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleWidgetMode.js"))
+            if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleWidgetMode.js")))
             {
                 throw new Exception("Can´t find the necessary iGoogleWidgetMode.js file. " +
                     "Please check that the program settings are right and iGoogleWidgetMode.js exists.");
             }
-            if (!File.Exists(myWorkDir + "\\iGoogleWidgetMode.js"))
+            if (!File.Exists(Path.Combine(myWorkDir, "iGoogleWidgetMode.js")))
             {
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleWidgetMode.js",
-                    myWorkDir + "\\iGoogleWidgetMode.js");
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleWidgetMode.js"),
+                    Path.Combine(myWorkDir, "iGoogleWidgetMode.js"));
             }
 
             //copy error page
-            if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleErrorPage.html"))
+            if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleErrorPage.html")))
             {
                 throw new Exception("Can´t find the necessary iGoogleErrorPage.html file. " +
                     "Please check that the program settings are right and iGoogleErrorPage.html exists.");
             }
-            if (!File.Exists(myWorkDir + "\\iGoogleErrorPage.html"))
+            if (!File.Exists(Path.Combine(myWorkDir, "iGoogleErrorPage.html")))
             {
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleErrorPage.html",
-                    myWorkDir + "\\iGoogleErrorPage.html");
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleErrorPage.html"),
+                    Path.Combine(myWorkDir, "iGoogleErrorPage.html"));
             }
 
             //change index.html
-            if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleIndex.html"))
+            if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleIndex.html")))
             {
                 throw new Exception("Can´t find the necessary iGoogleIndex.html file. " +
                     "Please check that the program settings are right and iGoogleIndex.html exists.");
             }
-            if (!File.Exists(myWorkDir + "\\index.html"))
+            if (!File.Exists(Path.Combine(myWorkDir, "index.html")))
             {
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleIndex.html", myWorkDir + "\\index.html");
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleIndex.html"), Path.Combine(myWorkDir, "index.html"));
             }
 
             //read index.html
             string indexText;
-            indexText = File.ReadAllText(myWorkDir + "\\index.html");            
+            indexText = File.ReadAllText(Path.Combine(myWorkDir, "index.html"));            
 
             //change indexText
             indexText = changeIndexHTML(indexText, doc, newdoc);
 
             //write indexText
-            File.WriteAllText(myWorkDir + "\\index.html", indexText);
+            File.WriteAllText(Path.Combine(myWorkDir, "index.html"), indexText);
 
             //build localisation js files
             foreach(IGoogleGadgetLocale buildlocale in allLocales){
@@ -171,7 +171,7 @@ namespace Galnodex.Colorado
             }
            
             //save config.xml
-            if (!saveXML(myWorkDir + "\\config.xml", newdoc))
+            if (!saveXML(Path.Combine(myWorkDir, "config.xml"), newdoc))
             {
                 throw new Exception("Can´t save the XML configuration file.");
             }
@@ -185,12 +185,12 @@ namespace Galnodex.Colorado
             try
             {
                 string folder = Galnodex.Colorado.Properties.Settings.Default.IncludeDir;
-                if (!File.Exists(folder + "\\iGoogleGadget.xsd"))
+                if (!File.Exists(Path.Combine(folder, "iGoogleGadget.xsd")))
                 {
                     throw new Exception("Can´t find the necessary iGoogleGadget.xsd file for validating the gadget´s xml file. " +
                         "Please check that the program settings are right and iGoogleGadget.xsd exists.");
                 }
-                String mySchema = File.ReadAllText(folder + "\\iGoogleGadget.xsd");
+                String mySchema = File.ReadAllText(Path.Combine(folder, "iGoogleGadget.xsd"));
                 System.Xml.Schema.XmlSchemaSet sSet = new System.Xml.Schema.XmlSchemaSet();
                 sSet.Add("", XmlReader.Create(new StringReader(mySchema)));
                 XmlReaderSettings readerSettings = new XmlReaderSettings();
@@ -682,18 +682,18 @@ namespace Galnodex.Colorado
             }
 
             //creating html files with appended content
-            if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleMode.html"))
+            if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleMode.html")))
             {
                 throw new Exception("Can´t find the necessary iGoogleMode.html file. " +
                     "Please check that the program settings are right and iGoogleMode.html exists.");
             }
             foreach (KeyValuePair<string, string> contentV in contentValue)
             {
-                if (!File.Exists(locale.Folder + "\\iGoogle" + contentV.Key + "ModeContent.html"))
+                if (!File.Exists(Path.Combine(locale.Folder, "iGoogle" + contentV.Key + "ModeContent.html")))
                 {
-                    File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\iGoogleMode.html",
-                        locale.Folder + "\\iGoogle" + contentV.Key + "ModeContent.html");
-                    string text = File.ReadAllText(locale.Folder + "\\iGoogle" + contentV.Key + "ModeContent.html");
+                    File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "iGoogleMode.html"),
+                        Path.Combine(locale.Folder, "iGoogle" + contentV.Key + "ModeContent.html"));
+                    string text = File.ReadAllText(Path.Combine(locale.Folder, "iGoogle" + contentV.Key + "ModeContent.html"));
 
                     //add content to html file
                     int pos = searchNextPos(text, "</body>", 0);
@@ -751,7 +751,7 @@ namespace Galnodex.Colorado
                     }
 
                     //write html file
-                    File.WriteAllText(locale.Folder + "\\iGoogle" + contentV.Key + "ModeContent.html", text);
+                    File.WriteAllText(Path.Combine(locale.Folder, "iGoogle" + contentV.Key + "ModeContent.html"), text);
                 }
             }
 
@@ -770,7 +770,7 @@ namespace Galnodex.Colorado
             }
 
             //write locText           
-            File.WriteAllText(locale.Folder + "\\iGoogleLocaliseFile.js", locText);
+            File.WriteAllText(Path.Combine(locale.Folder, "iGoogleLocaliseFile.js"), locText);
         }
 
 
@@ -1068,7 +1068,7 @@ namespace Galnodex.Colorado
                 //copy default value
                 string tempV = this.stringLocaleReplace(downloadPath, defaultLocale);
                 value = tempV.Split('/')[tempV.Split('/').Length - 1];
-                if (!downloadFileIG(tempV, defaultLocale.Folder + '\\' + value))
+                if (!downloadFileIG(tempV, Path.Combine(defaultLocale.Folder, value)))
                 {
                     throw new Exception(downloadErrorText + tempV);
                 }
@@ -1077,7 +1077,7 @@ namespace Galnodex.Colorado
                 foreach (IGoogleGadgetLocale locale in allLocales)
                 {
                     tempV = this.stringLocaleReplace(downloadPath, locale);
-                    if (!downloadFileIG(tempV, locale.Folder + '\\' + value))
+                    if (!downloadFileIG(tempV, Path.Combine(locale.Folder, value)))
                     {
                         throw new Exception(downloadErrorText + tempV);
                     }
@@ -1086,7 +1086,7 @@ namespace Galnodex.Colorado
             else
             {
                 value = downloadPath.Split('/')[downloadPath.Split('/').Length - 1];
-                if (!downloadFileIG(downloadPath, defaultLocale.Folder + '\\' + value))
+                if (!downloadFileIG(downloadPath, Path.Combine(defaultLocale.Folder, value)))
                 {
                     throw new Exception(downloadErrorText + downloadPath);
                 }
@@ -1113,7 +1113,7 @@ namespace Galnodex.Colorado
                 //copy default value
                 string tempV = this.stringLocaleReplace(downloadPath, defaultLocale);
                 value = tempV.Split('/')[tempV.Split('/').Length - 1];
-                if (!downloadFileIG(tempV, defaultLocale.Folder + '\\' + value))
+                if (!downloadFileIG(tempV, Path.Combine(defaultLocale.Folder, value)))
                 {
                     throw new Exception(downloadErrorText + tempV);
                 }
@@ -1122,7 +1122,7 @@ namespace Galnodex.Colorado
                 foreach (IGoogleGadgetLocale locale in allLocales)
                 {
                     tempV = this.stringLocaleReplace(downloadPath, locale);
-                    if (!downloadFileIG(tempV, locale.Folder + '\\' + value))
+                    if (!downloadFileIG(tempV, Path.Combine(locale.Folder, value)))
                     {
                         throw new Exception(downloadErrorText + tempV);
                     }
@@ -1131,7 +1131,7 @@ namespace Galnodex.Colorado
             else
             {
                 value = downloadPath.Split('/')[downloadPath.Split('/').Length - 1];
-                if (!downloadFileIG(downloadPath, defaultLocale.Folder + '\\' + value))
+                if (!downloadFileIG(downloadPath, Path.Combine(defaultLocale.Folder, value)))
                 {
                     throw new Exception(downloadErrorText + downloadPath);
                 }
@@ -1686,8 +1686,8 @@ namespace Galnodex.Colorado
         {
             if (addShindigFirstRun)
             {
-                if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\apacheShindigFeatures\\appended-resources\\META-INF\\LICENSE")
-                    || !File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\apacheShindigFeatures\\appended-resources\\META-INF\\NOTICE"))
+                if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "apacheShindigFeatures", "appended-resources", "META-INF", "LICENSE"))
+                    || !File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "apacheShindigFeatures", "appended-resources", "META-INF", "NOTICE")))
                 {
                     throw new Exception("Can´t find the necessary shindig licens files. " +
                         "Please check that the program settings are right and the LICENS and the NOTICE files"
@@ -1695,11 +1695,11 @@ namespace Galnodex.Colorado
                 }
 
                 //add licens and notice files
-                Directory.CreateDirectory(myWorkDir + "\\shindig\\licensFiles");
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\apacheShindigFeatures\\appended-resources\\META-INF\\LICENSE",
-                    myWorkDir + "\\shindig\\licensFiles\\LICENSE");
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\apacheShindigFeatures\\appended-resources\\META-INF\\NOTICE",
-                    myWorkDir + "\\shindig\\licensFiles\\NOTICE");
+                Directory.CreateDirectory(Path.Combine(myWorkDir, "shindig", "licensFiles"));
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "apacheShindigFeatures", "appended-resources", "META-INF", "LICENSE"),
+                    Path.Combine(myWorkDir, "shindig", "licensFiles", "LICENSE"));
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "apacheShindigFeatures", "appended-resources", "META-INF", "NOTICE"),
+                    Path.Combine(myWorkDir, "shindig", "licensFiles", "NOTICE"));
             }
         }
 
@@ -1708,17 +1708,17 @@ namespace Galnodex.Colorado
         private string copyAndSetShindigJS(string name)
         {
             //copy shindig js file
-            if (addShindigFirstRun && !File.Exists(myWorkDir + "\\shindig\\" + name))
+            if (addShindigFirstRun && !File.Exists(Path.Combine(myWorkDir, "shindig", name)))
             {
-                if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\apacheShindigFeatures\\"
-                    + name))
+                if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "apacheShindigFeatures",
+                    name)))
                 {
                     throw new Exception("Can´t find the necessary " + name + " file. " +
                         "Please check that the program settings are right and the shindig file"
                         + " exists in \\apacheShindigFeatures\\.");
                 }
-                File.Copy(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\apacheShindigFeatures\\" + name,
-                    myWorkDir + "\\shindig\\" + name);
+                File.Copy(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "apacheShindigFeatures", name),
+                    Path.Combine(myWorkDir, "shindig", name));
             }
             return "<script type=\"text/javascript\" src=\"shindig/" + name + "\"></script>\n";
         }
@@ -1840,12 +1840,12 @@ namespace Galnodex.Colorado
 
             jsPath += "<script type=\"text/javascript\">gadgets.config.init({";
 
-            if (!File.Exists(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\shindigConfigurationData.js"))
+            if (!File.Exists(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "shindigConfigurationData.js")))
             {
                 throw new Exception("Can´t find the necessary shindigConfigurationData.js file. " +
                     "Please check that the program settings are right and shindigConfigurationData.js exists.");
             }
-            jsPath += File.ReadAllText(Galnodex.Colorado.Properties.Settings.Default.IncludeDir + "\\shindigConfigurationData.js");
+            jsPath += File.ReadAllText(Path.Combine(Galnodex.Colorado.Properties.Settings.Default.IncludeDir, "shindigConfigurationData.js"));
 
             jsPath += "});</script>\r\n";
             addShindigFirstRun = false;
@@ -1857,7 +1857,7 @@ namespace Galnodex.Colorado
         //override wanted functions because of moduleID and proxy functionality
         void modifyIOJS()
         {
-            string text = File.ReadAllText(myWorkDir + "\\shindig\\io.js");
+            string text = File.ReadAllText(Path.Combine(myWorkDir, "shindig", "io.js"));
             if (Galnodex.Colorado.Properties.Settings.Default.WookieAdaptation)
             {
                 text = text.Replace("__IG_Comp_proxy__", "var proxyUrl = window.parent.widget.proxify(url);");
@@ -1866,11 +1866,11 @@ namespace Galnodex.Colorado
             {
                 text = text.Replace("__IG_Comp_proxy__", "var proxyUrl = url;");
             }
-            File.WriteAllText(myWorkDir + "\\shindig\\io.js", text);
+            File.WriteAllText(Path.Combine(myWorkDir, "shindig", "io.js"), text);
         }
         void modifyFlashJS()
         {
-            string text = File.ReadAllText(myWorkDir + "\\shindig\\flash.js");
+            string text = File.ReadAllText(Path.Combine(myWorkDir, "shindig", "flash.js"));
             if (Galnodex.Colorado.Properties.Settings.Default.WookieAdaptation)
             {
                 text = text.Replace("__IG_Comp_proxy__", "var lparts=swfUrl.split('/');\r\n"
@@ -1880,11 +1880,11 @@ namespace Galnodex.Colorado
             {
                 text = text.Replace("__IG_Comp_proxy__", "");
             }
-            File.WriteAllText(myWorkDir + "\\shindig\\flash.js", text);
+            File.WriteAllText(Path.Combine(myWorkDir, "shindig", "flash.js"), text);
         }
         void modifyUtilJS()
         {
-            string text = File.ReadAllText(myWorkDir + "\\shindig\\util.js");
+            string text = File.ReadAllText(Path.Combine(myWorkDir, "shindig", "util.js"));
             string features = "";
 
             //adding features
@@ -1917,19 +1917,19 @@ namespace Galnodex.Colorado
             }
 
             text = text.Replace("__IG_Comp_features__", features);
-            File.WriteAllText(myWorkDir + "\\shindig\\util.js", text);
+            File.WriteAllText(Path.Combine(myWorkDir, "shindig", "util.js"), text);
         }
         void modifyPrefsJS()
         {
-            string text = File.ReadAllText(myWorkDir + "\\shindig\\prefs.js");
+            string text = File.ReadAllText(Path.Combine(myWorkDir, "shindig", "prefs.js"));
 
             text = text.Replace("__MODULE_ID__", moduleID.ToString());
 
-            File.WriteAllText(myWorkDir + "\\shindig\\prefs.js", text);
+            File.WriteAllText(Path.Combine(myWorkDir, "shindig", "prefs.js"), text);
         }
         void modifyLegacyJS()
         {
-            string text = File.ReadAllText(myWorkDir + "\\shindig\\legacy.js");
+            string text = File.ReadAllText(Path.Combine(myWorkDir, "shindig", "legacy.js"));
 
             //definition of _IG_Analytics() on client side
             text += "_IG_Analytics = function (a,b) {};";
@@ -1937,7 +1937,7 @@ namespace Galnodex.Colorado
             text += "_IG_GA.prototype.reportPageview = function(a) {};";
             text += "_IG_GA.prototype.reportEvent = function(a,b,c,d) {};";
 
-            File.WriteAllText(myWorkDir + "\\shindig\\legacy.js", text);
+            File.WriteAllText(Path.Combine(myWorkDir, "shindig", "legacy.js"), text);
         }
 
 
