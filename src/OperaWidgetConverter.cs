@@ -347,7 +347,7 @@ namespace Galnodex.Colorado
             // found a new nest -> try again searching the config.xml
             DirectoryInfo dir = new DirectoryInfo(myWorkDir);
             if ((dir.GetDirectories().Length != 1) ||
-                (File.Exists(Path.Combine(dir.GetDirectories()[0].FullName, "config.xml"))))
+                (!File.Exists(Path.Combine(dir.GetDirectories()[0].FullName, "config.xml"))))
                 throw new Exception("Invalid widget package! Please check that the config.xml is correctly included.");
 
             recFileCopy(dir.GetDirectories()[0].FullName, myWorkDir);

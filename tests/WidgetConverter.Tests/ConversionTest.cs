@@ -74,8 +74,8 @@ namespace WidgetConverter.Tests
             return path;
         }
 
-        // an Opera widget; its files stand in the folder prefix inside the package ("" for none)
-        protected string OperaWidget(string name, string prefix = "", string script = null)
+        // an Opera widget; its files stand in the folder prefix inside the package ("" for none), head is added to its page's head
+        protected string OperaWidget(string name, string prefix = "", string script = null, string head = "")
         {
             return Zip(name,
                 prefix + "config.xml", "<widget network=\"public\" defaultmode=\"application\" dockable=\"yes\">"
@@ -83,8 +83,8 @@ namespace WidgetConverter.Tests
                     + "<author><name>Jane Doe</name><email>jane@example.org</email><organization>Example Org</organization></author>"
                     + "<id><host>example.org</host><name>weather</name><revised>2009-01</revised></id><icon>icon.png</icon>"
                     + "<security><access><host>api.example.org</host><port>80</port><protocol>http</protocol></access></security></widget>",
-                prefix + "index.html", "<html><head><title>Weather</title><link rel=\"stylesheet\" type=\"text/css\" href=\"style.css\" />"
-                    + "<script type=\"text/javascript\" src=\"main.js\"></script></head><body><div id=\"out\"></div></body></html>",
+                prefix + "index.html", "<html>\n<head>\n<title>Weather</title>\n<link rel=\"stylesheet\" type=\"text/css\" href=\"style.css\" />\n"
+                    + "<script type=\"text/javascript\" src=\"main.js\"></script>\n" + head + "</head>\n<body><div id=\"out\"></div></body>\n</html>\n",
                 prefix + "main.js", script ?? "var city = widget.preferenceForKey(\"city\");\n"
                     + "function load() {\n var req = new XMLHttpRequest();\n req.open(\"GET\", \"http://api.example.org/?city=\" + city, true);\n req.send(null);\n}\n"
                     + "function more() {\n widget.openURL(\"http://example.org/more\");\n}\n",

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Galnodex.Colorado;
+using Galnodex.Colorado.Properties;
+using Xunit;
+
+namespace WidgetConverter.Tests
+{
+    public class OperaTests : ConversionTest
+    {
+        private const string operaNamespace = "https://widgets.example/projects/2012/colorado/w3c-widget/features/opera";
+
+        [Fact]
+        public void OperaWidgetConvertsToW3CWidget()
+        {
+            string path = OperaWidget("weather.wgt");
+            using (Dialogs dialogs = new Dialogs())
+            {
+                new ConvertPrepare(path).prepareAndConvertSingle();
+                Assert.StartsWith("The converter tried to convert the openURL function", dialogs.Texts[0]);
+                Assert.Equal(new[] { "Finished conversion." }, dialogs.Texts.Skip(1));
+            }
+
+            Dictionary<string, string> wgt = ConvertedWidget();
+            XmlNamespaceManager ns;
+            XmlElement widget = Config(wgt, out ns).DocumentElement;
+            Assert.Equal(W3CNamespace, widget.NamespaceURI);
+            Assert.Equal("Weather", widget.SelectSingleNode("w:name", ns).InnerText);
+            Assert.Equal("320", widget.GetAttribute("width"));
+            Assert.Equal("240", widget.GetAttribute("height"));
+            Assert.Equal("Jane Doe", widget.SelectSingleNode("w:author", ns).InnerText);
+            Assert.Equal("Example Org", ((XmlElement)widget.SelectSingleNode("w:author", ns)).GetAttribute("organization", operaNamespace));
+            Assert.Equal(new[] { "http://api.example.org:80", "widget://api.example.org:80" },
+                widget.SelectNodes("w:access/@origin", ns).Cast<XmlNode>().Select(origin => origin.Value));
+            Assert.Equal("yes", widget.GetAttribute("dockable", operaNamespace));
+            Assert.Equal("public", widget.GetAttribute("network", operaNamespace));
+
+            Assert.Contains("widget.wookiepreferenceForKey(\"city\")", wgt["main.js"]);
+            Assert.Contains("window.open(\"http://example.org/more\")", wgt["main.js"]);
+            Assert.Contains("req.open(\"GET\",widget.proxify( \"http://api.example.org/?city=\" + city), true)", wgt["main.js"]);
+            Assert.Contains("@media all and (view-mode: windowed)", wgt["style.css"]);
+            Assert.Contains("widget.wookiepreferenceForKey = function", wgt["operaPreferences.js"]);
+            foreach (Match script in Regex.Matches(wgt["index.html"], "<script type=\"text/javascript\" src=\"(\\w+\\.js)\""))
+            {
+                Assert.True(wgt.ContainsKey(script.Groups[1].Value), script.Groups[1].Value);
+            }
+            Assert.Contains("src=\"operaPreferences.js\"", wgt["index.html"]);
+            Assert.Contains("src=\"operaShowNotification.js\"", wgt["index.html"]);
+        }
+
+        [Fact]
+        public void WidgetZippedInsideItsFolderConvertsAndWookieAdaptationOffLeavesTheCalls()
+        {
+            Settings.Default.WookieAdaptation = false;
+            string path = OperaWidget("weather.wgt", "weather/");
+            using (new Dialogs())
+            {
+                new ConvertPrepare(path).prepareAndConvertSingle();
+            }
+
+            Dictionary<string, string> wgt = ConvertedWidget();
+            XmlNamespaceManager ns;
+            Assert.Equal("Weather", Config(wgt, out ns).DocumentElement.SelectSingleNode("w:name", ns).InnerText);
+            Assert.Contains("widget.preferenceForKey(\"city\")", wgt["main.js"]);
+            Assert.Contains("req.open(\"GET\", \"http://api.example.org/?city=\" + city, true)", wgt["main.js"]);
+            Assert.Contains("widget.preferenceForKey = function", wgt["operaPreferences.js"]);
+            Assert.DoesNotContain("wookie", string.Concat(wgt.Values));
+        }
+
+        [Fact]
+        public void UWAOnOperaWidgetGetsTheUWALibraryItLoads()
+        {
+            foreach (string library in new[] { "UWA_Opera_Alone.js", "UWA_Opera_Mootools.js" })
+            {
+                string path = OperaWidget(library + ".wgt", head: "<script type=\"text/javascript\" src=\"http://uwa.netvibes.com/lib/c/UWA/js/" + library + "?v=208\"></script>");
+                string workDir = Path.Combine(dir, library);
+                Directory.CreateDirectory(workDir);
+                new OperaWidgetConverter(path, workDir, true);
+
+                Assert.Contains("<script type=\"text/javascript\" src=\"" + library + "\"></script>", File.ReadAllText(Path.Combine(workDir, "index.html")));
+                string copied = File.ReadAllText(Path.Combine(workDir, library));
+                Assert.Contains("widget.wookiepreferenceForKey(name)", copied);
+                Assert.Contains("widget.wookiesetPreferenceForKey(value, name)", copied);
+                Assert.Contains(library == "UWA_Opera_Alone.js" ? "h.open(j,widget.proxify(g),true)" : "n.open(e.toUpperCase(),widget.proxify(f),this.options.async)", copied);
+                Assert.EndsWith("\r\nwidget.openURL = function (url) {return window.open(url);}", File.ReadAllText(Path.Combine(workDir, "operaPreferences.js")));
+            }
+        }
+
+        [Fact]
+        public void SilentModeStopsAtACallItCannotConvert()
+        {
+            string path = OperaWidget("attention.wgt", script: "function ring() {\n widget.getAttention();\n}\n");
+            Directory.CreateDirectory(Settings.Default.WorkingDir);
+
+            Exception error = Assert.Throws<Exception>(() => new OperaWidgetConverter(path, Settings.Default.WorkingDir, true));
+            Assert.StartsWith("The converter can´t convert the getAttention function", error.Message);
+            Assert.EndsWith("\r\n widget.getAttention();\n", error.Message);
+        }
+    }
+}
