@@ -458,7 +458,7 @@ namespace Galnodex.Colorado
                 }
 
                 //search and replace value for key
-                string value = localeKeyToVal(key, locale);
+                string value = localeKeyToValUser(key, locale);
                 text = text.Substring(0, start) + value + text.Substring(end + 2);
 
                 //delete used chars
@@ -1773,6 +1773,7 @@ namespace Galnodex.Colorado
                         break;
                     case "flash":
                         jsPath += copyAndSetShindigJS("flash.js");
+                        modifyFlashJS();
                         break;
                     case "skins":
                         jsPath += copyAndSetShindigJS("skins.js");

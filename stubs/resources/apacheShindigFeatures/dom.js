@@ -1,0 +1,2 @@
+// dom.js: stand-in, written for WidgetConverter, for Apache Shindig's gadget feature script of that name, which no registry serves.
+gadgets.dom = gadgets.dom || {};

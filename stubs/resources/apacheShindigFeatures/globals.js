@@ -1,0 +1,2 @@
+// globals.js: stand-in, written for WidgetConverter, for Apache Shindig's gadget feature script of that name, which no registry serves.
+var gadgets = window.gadgets || {};

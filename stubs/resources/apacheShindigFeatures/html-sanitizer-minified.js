@@ -1,0 +1,2 @@
+// html-sanitizer-minified.js: stand-in, written for WidgetConverter, for Apache Shindig's gadget feature script of that name, which no registry serves.
+var html = window.html || {};

@@ -1,0 +1,2 @@
+// json-flatten.js: stand-in, written for WidgetConverter, for Apache Shindig's gadget feature script of that name, which no registry serves.
+gadgets.json = gadgets.json || {};

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Galnodex.Colorado;
+using Galnodex.Colorado.Properties;
+using Xunit;
+
+namespace WidgetConverter.Tests
+{
+    public class IGoogleTests : ConversionTest
+    {
+        // converts a gadget without questions into a working directory of its own and gives the converter
+        private IGoogleGadgetConverter ConvertSilently(string gadget, string workDir)
+        {
+            Directory.CreateDirectory(workDir);
+            return new IGoogleGadgetConverter(gadget, workDir, true);
+        }
+
+        [Fact]
+        public void IGoogleGadgetConvertsToW3CWidget()
+        {
+            string path = IGoogleGadget("weather.xml");
+            using (Dialogs dialogs = new Dialogs((text, value) => text.Contains("preferred_width") ? "250" : (text.Contains("preferred_height") ? "180" : value)))
+            {
+                new ConvertPrepare(path).prepareAndConvertSingle();
+                Assert.Equal(new[] { "Please select the default locale:", "Please enter the preferred_height as Integer for the widget.",
+                    "Please enter the preferred_width as Integer for the widget.", "Finished conversion." }, dialogs.Texts);
+            }
+
+            Dictionary<string, string> wgt = ConvertedWidget();
+            XmlNamespaceManager ns;
+            XmlElement widget = Config(wgt, out ns).DocumentElement;
+            Assert.Equal("de", widget.GetAttribute("defaultlocale"));
+            Assert.Equal(new[] { "de:Wetter", "fr:Météo" }, widget.SelectNodes("w:name", ns).Cast<XmlElement>().Select(name => name.GetAttribute("xml:lang") + ":" + name.InnerText));
+            Assert.Equal(new[] { "city=change pls", "unit=c" }, widget.SelectNodes("w:preference", ns).Cast<XmlElement>().Select(pref => pref.GetAttribute("name") + "=" + pref.GetAttribute("value")));
+            XmlElement icon = (XmlElement)widget.SelectSingleNode("w:icon", ns);
+            Assert.Equal("thumb.png 120x60", icon.GetAttribute("src") + " " + icon.GetAttribute("width") + "x" + icon.GetAttribute("height"));
+            Assert.Equal("250x180", widget.GetAttribute("width") + "x" + widget.GetAttribute("height"));
+            Assert.True(wgt.ContainsKey("thumb.png") && wgt.ContainsKey("iGoogleSettingsButton.png") && wgt.ContainsKey("iGoogleWidgetMode.js"));
+
+            Assert.Contains("if(myWidgetModeGetter() == \"home\" || myWidgetModeGetter() == \"default\") document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGooglehomeModeContent.html\");", wgt["index.html"]);
+            Assert.Contains("<iframe id=\"iGoogleModeContent\" width=\"232\" height=\"162\" src=\"iGoogleErrorPage.html\"", wgt["index.html"]);
+
+            Assert.Contains("<div id=\"w\">Hallo & willkommen</div>", wgt["locales/de/iGooglehomeModeContent.html"]);
+            Assert.Contains("<div id=\"w\">Bonjour</div>", wgt["locales/fr/iGooglehomeModeContent.html"]);
+            Assert.Contains("<script type=\"text/javascript\" src=\"shindig/prefs.js\"></script>", wgt["locales/fr/iGooglehomeModeContent.html"]);
+            Assert.Contains("iGoogleInitAll();if(window.parent.widget.preferences['city']==''", wgt["locales/fr/iGooglehomeModeContent.html"]);
+            Assert.Contains("\"hello\":\"Hallo%20%26%20willkommen\"", wgt["locales/de/iGoogleLocaliseFile.js"]);
+            Assert.Contains("setPrefSettingsLang='fr';", wgt["locales/fr/iGoogleLocaliseFile.js"]);
+
+            Assert.Contains("features['dynamic-height']=null;", wgt["shindig/util.js"]);
+            Assert.Contains("var proxyUrl = window.parent.widget.proxify(url);", wgt["shindig/io.js"]);
+            Assert.True(wgt.ContainsKey("shindig/dynamic-height.js") && wgt.ContainsKey("shindig/flash.js") && wgt.ContainsKey("shindig/licensFiles/LICENSE"));
+            Assert.DoesNotContain("__", string.Concat(wgt.Where(file => file.Key.StartsWith("shindig/")).Select(file => file.Value)));
+        }
+
+        [Fact]
+        public void GadgetWithoutContentIsRefusedByTheSchema()
+        {
+            string path = Write("empty.xml", "<Module><ModulePrefs title=\"Empty\"/><UserPref name=\"city\"/></Module>");
+            using (Dialogs dialogs = new Dialogs())
+            {
+                new ConvertPrepare(path).prepareAndConvertSingle();
+                Assert.StartsWith("Can´t validate the widget XML file.", dialogs.Texts.Single());
+            }
+            Assert.Empty(Directory.GetFiles(Settings.Default.WorkingDir, "*.wgt", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void MessagesFallBackToTheDefaultLocaleAndMissingOnesAreAsked()
+        {
+            string workDir = Path.Combine(dir, "work");
+            IGoogleGadgetConverter converter = ConvertSilently(IGoogleGadget("weather.xml"), workDir);
+            IGoogleGadgetLocale fr = converter.allLocales.Single(locale => locale.Lang == "fr");
+
+            Assert.Equal("Bonjour / nur deutsch / ", converter.stringLocaleReplace("__MSG_hello__ / __MSG_only_de__ / __MSG_missing__", fr));
+            Assert.Contains("\"only_de\":\"nur%20deutsch\"", File.ReadAllText(Path.Combine(workDir, "locales", "fr", "iGoogleLocaliseFile.js")));
+
+            converter.silentmode = false;
+            using (Dialogs dialogs = new Dialogs((text, value) => "typed"))
+            {
+                Assert.Equal("typed!", converter.stringLocaleReplace("__MSG_missing__!", fr));
+                Assert.Contains("key \"missing\" for the language fr", dialogs.Texts.Single());
+            }
+        }
+
+        [Fact]
+        public void ViewAttributesChooseTheViewPages()
+        {
+            string withoutView = Path.Combine(dir, "withoutView");
+            ConvertSilently(IGoogleGadget("plain.xml", "<Content type=\"html\"><![CDATA[<p>plain</p>]]></Content>"), withoutView);
+            Assert.Contains("document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGoogledefaultModeContent.html\");", File.ReadAllText(Path.Combine(withoutView, "index.html")));
+            Assert.Contains("<p>plain</p>", File.ReadAllText(Path.Combine(withoutView, "locales", "de", "iGoogledefaultModeContent.html")));
+
+            string twoViews = Path.Combine(dir, "twoViews");
+            ConvertSilently(IGoogleGadget("views.xml", "<Content type=\"html\" view=\"profile, Home\"><![CDATA[<p>both</p>]]></Content>"), twoViews);
+            Assert.Contains("if(myWidgetModeGetter() == \"profile\" || myWidgetModeGetter() == \"home\" || myWidgetModeGetter() == \"default\") document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGoogleprofileModeContent.html\");",
+                File.ReadAllText(Path.Combine(twoViews, "index.html")));
+            Func<string, string> page = view => File.ReadAllText(Path.Combine(twoViews, "locales", "fr", "iGoogle" + view + "ModeContent.html"));
+            Assert.True(page("profile").Contains("<p>both</p>") && page("home").Contains("<p>both</p>") && page("default").Contains("<p>both</p>"));
+            Assert.DoesNotContain("<p>both</p>", page("canvas"));
+        }
+    }
+}
