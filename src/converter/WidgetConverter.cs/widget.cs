@@ -1453,7 +1453,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                         case ("thumbnail"):
                             int thumbH = 0;
                             int thumbW = 0;
-                            string thumburl = oneNode.Attributes["href"].Value;
+                            string thumburl = oneNode.Attributes["content"].Value;
                             string thumbname = thumburl.Split('/')[thumburl.Split('/').Length - 1];
                             if (!downloadFile(thumburl, Path.Combine(myConverter.myWorkDir, thumbname)))
                             {
@@ -1480,7 +1480,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                         case ("screenshot"):
                             int screenH = 0;
                             int screenW = 0;
-                            string screenurl = oneNode.Attributes["href"].Value;
+                            string screenurl = oneNode.Attributes["content"].Value;
                             string screenname = screenurl.Split('/')[screenurl.Split('/').Length - 1];
                             if (!downloadFile(screenurl, Path.Combine(myConverter.myWorkDir, screenname)))
                             {
