@@ -373,6 +373,11 @@ namespace Galnodex.Colorado
                 fi.CopyTo(Path.Combine(target.ToString(), fi.Name), true);
             }
 
+            foreach (DirectoryInfo di in diSource.GetDirectories())
+            {
+                recFileCopy(di.FullName, Path.Combine(target, di.Name));
+            }
+
             return;
         }
 
@@ -504,7 +509,7 @@ namespace Galnodex.Colorado
                 String revisedValue = string.Empty;
 
                 // all opera id children
-                foreach (XmlElement idChildNode in oldDoc.GetElementsByTagName("id")[0].ChildNodes)
+                foreach (XmlNode idChildNode in oldDoc.GetElementsByTagName("id")[0].ChildNodes)
                 {
                     // check for host, name and revised
                     if (idChildNode.Name == "name" && idChildNode.HasChildNodes && idChildNode.FirstChild.Value != null)
@@ -582,21 +587,21 @@ namespace Galnodex.Colorado
                 XmlNode opwidget_node = oldDoc.GetElementsByTagName("widget")[0];
 
                 // check all subnodes for security
-                foreach (XmlElement opwidget_child in opwidget_node.ChildNodes)
+                foreach (XmlNode opwidget_child in opwidget_node.ChildNodes)
                 {
                     // check the node
                     if (opwidget_child.Name == "security")
                     {
                         // security found
                         // search for content
-                        foreach (XmlElement opsecurity_child in opwidget_child.ChildNodes)
+                        foreach (XmlNode opsecurity_child in opwidget_child.ChildNodes)
                         {
                             // check the node
                             if (opsecurity_child.Name == "access")
                             {
                                 // security/access found
                                 // add path, protocol and port
-                                foreach (XmlElement opaccess_child in opsecurity_child.ChildNodes)
+                                foreach (XmlNode opaccess_child in opsecurity_child.ChildNodes)
                                 {
                                     if (opaccess_child.Name == "path" && opaccess_child.HasChildNodes && opaccess_child.FirstChild.Value != null)
                                     {
@@ -658,13 +663,13 @@ namespace Galnodex.Colorado
             XmlNode opwidget_node = oldDoc.GetElementsByTagName("widget")[0];
 
             // check all subnodes for security
-            foreach (XmlElement opwidget_child in opwidget_node.ChildNodes)
+            foreach (XmlNode opwidget_child in opwidget_node.ChildNodes)
             {
                 // check the node
                 if (opwidget_child.Name == "security")
                 {
                     // and child with content
-                    foreach(XmlElement opsecurity_child in opwidget_child.ChildNodes)
+                    foreach(XmlNode opsecurity_child in opwidget_child.ChildNodes)
                     {
                         // security found
                         // check
@@ -945,6 +950,9 @@ namespace Galnodex.Colorado
                 html.LoadHtml(htmltext);
                 root = html.DocumentNode;
                 headtag = root.SelectSingleNode("//head");
+                // a page without head gets one for the scripts
+                if (headtag == null)
+                    headtag = (root.SelectSingleNode("//html") ?? root).PrependChild(html.CreateElement("head"));
 
                 // silent mode
                 if (silentmode)
@@ -983,7 +991,7 @@ namespace Galnodex.Colorado
                 preftag = html.CreateElement("link");
                 preftag.SetAttributeValue("type", "text/css");
                 preftag.SetAttributeValue("rel", "stylesheet");
-                preftag.SetAttributeValue("src", "http://ajax.googleapis.com/ajax/libs/jqueryui/1.8/themes/base/jquery-ui.css");
+                preftag.SetAttributeValue("href", "http://ajax.googleapis.com/ajax/libs/jqueryui/1.8/themes/base/jquery-ui.css");
                 headtag.InsertBefore(preftag, headtag.FirstChild);
                 html.Save(htmFile);
 
@@ -1837,7 +1845,7 @@ namespace Galnodex.Colorado
 
             if (text.Contains(detectvertext))
             {
-                int pos = searchNextOccurJS(text, detectvertext, 0);
+                int pos = searchNextPos(text, detectvertext, 0);
                 pos += detectvertext.Length;
                 // add version number
                 for (; Char.IsDigit(text[pos]); pos++)

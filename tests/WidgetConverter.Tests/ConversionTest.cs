@@ -74,10 +74,11 @@ namespace WidgetConverter.Tests
             return path;
         }
 
-        // an Opera widget; its files stand in the folder prefix inside the package ("" for none), head is added to its page's head
-        protected string OperaWidget(string name, string prefix = "", string script = null, string head = "")
+        // an Opera widget; its files stand in the folder prefix inside the package ("" for none), head is added to its page's head,
+        // more are further files (name, text ...)
+        protected string OperaWidget(string name, string prefix = "", string script = null, string head = "", params string[] more)
         {
-            return Zip(name,
+            return Zip(name, new[] {
                 prefix + "config.xml", "<widget network=\"public\" defaultmode=\"application\" dockable=\"yes\">"
                     + "<widgetname>Weather</widgetname><width>320</width><height>240</height>"
                     + "<author><name>Jane Doe</name><email>jane@example.org</email><organization>Example Org</organization></author>"
@@ -88,7 +89,7 @@ namespace WidgetConverter.Tests
                 prefix + "main.js", script ?? "var city = widget.preferenceForKey(\"city\");\n"
                     + "function load() {\n var req = new XMLHttpRequest();\n req.open(\"GET\", \"http://api.example.org/?city=\" + city, true);\n req.send(null);\n}\n"
                     + "function more() {\n widget.openURL(\"http://example.org/more\");\n}\n",
-                prefix + "style.css", "body { color: black; }\n@media all and (-o-widget-mode: application) { body { width: 320px; } }\n");
+                prefix + "style.css", "body { color: black; }\n@media all and (-o-widget-mode: application) { body { width: 320px; } }\n" }.Concat(more).ToArray());
         }
 
         // an iGoogle gadget with two locales whose message bundles are file:// addresses

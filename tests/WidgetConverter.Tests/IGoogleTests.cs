@@ -87,6 +87,17 @@ namespace WidgetConverter.Tests
         }
 
         [Fact]
+        public void WithoutWookieAdaptationTheModePageChecksNoRequiredPreferences()
+        {
+            Settings.Default.WookieAdaptation = false;
+            string workDir = Path.Combine(dir, "prefs");
+            ConvertSilently(Write("prefs.xml", "<Module><ModulePrefs title=\"Prefs\" height=\"200\" width=\"300\"/>"
+                + "<UserPref name=\"city\" required=\"true\"/><UserPref name=\"zip\" required=\"true\"/>"
+                + "<Content type=\"html\"><![CDATA[<p>hi</p>]]></Content></Module>"), workDir);
+            Assert.Contains("iGoogleInitAll();gadgets.util.runOnLoadHandlers();", File.ReadAllText(Path.Combine(workDir, "iGoogledefaultModeContent.html")));
+        }
+
+        [Fact]
         public void ViewAttributesChooseTheViewPages()
         {
             string withoutView = Path.Combine(dir, "withoutView");

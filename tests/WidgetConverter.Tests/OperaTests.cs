@@ -36,6 +36,7 @@ namespace WidgetConverter.Tests
             Assert.Equal("Example Org", ((XmlElement)widget.SelectSingleNode("w:author", ns)).GetAttribute("organization", operaNamespace));
             Assert.Equal(new[] { "http://api.example.org:80", "widget://api.example.org:80" },
                 widget.SelectNodes("w:access/@origin", ns).Cast<XmlNode>().Select(origin => origin.Value));
+            Assert.Equal(2, widget.SelectNodes("w:access[@subdomains='false']", ns).Count);
             Assert.Equal("yes", widget.GetAttribute("dockable", operaNamespace));
             Assert.Equal("public", widget.GetAttribute("network", operaNamespace));
 
@@ -50,13 +51,14 @@ namespace WidgetConverter.Tests
             }
             Assert.Contains("src=\"operaPreferences.js\"", wgt["index.html"]);
             Assert.Contains("src=\"operaShowNotification.js\"", wgt["index.html"]);
+            Assert.Contains("<link type=\"text/css\" rel=\"stylesheet\" href=\"http://ajax.googleapis.com/ajax/libs/jqueryui/1.8/themes/base/jquery-ui.css\"", wgt["index.html"]);
         }
 
         [Fact]
         public void WidgetZippedInsideItsFolderConvertsAndWookieAdaptationOffLeavesTheCalls()
         {
             Settings.Default.WookieAdaptation = false;
-            string path = OperaWidget("weather.wgt", "weather/");
+            string path = OperaWidget("weather.wgt", "weather/", null, "", "weather/images/sun.svg", "<svg/>");
             using (new Dialogs())
             {
                 new ConvertPrepare(path).prepareAndConvertSingle();
@@ -68,7 +70,30 @@ namespace WidgetConverter.Tests
             Assert.Contains("widget.preferenceForKey(\"city\")", wgt["main.js"]);
             Assert.Contains("req.open(\"GET\", \"http://api.example.org/?city=\" + city, true)", wgt["main.js"]);
             Assert.Contains("widget.preferenceForKey = function", wgt["operaPreferences.js"]);
+            Assert.Equal("<svg/>", wgt["images/sun.svg"]);
             Assert.DoesNotContain("wookie", string.Concat(wgt.Values));
+        }
+
+        [Fact]
+        public void CommentsInTheConfigHostNamesOfFourLabelsAndPagesWithoutHeadConvert()
+        {
+            string path = Zip("notes.wgt",
+                "config.xml", "<widget network=\"public\"><!-- notes --><widgetname>Notes</widgetname>"
+                    + "<id><!-- id --><host>example.org</host><name>notes</name><revised>2009-01</revised></id>"
+                    + "<security><!-- hosts --><access><host>www.api.example.org</host></access></security></widget>",
+                "index.html", "<html>\n<head>\n<title>Notes</title>\n</head>\n<body></body>\n</html>\n",
+                "about.html", "<html>\n<body>about</body>\n</html>\n");
+            string workDir = Path.Combine(dir, "notes");
+            Directory.CreateDirectory(workDir);
+            new OperaWidgetConverter(path, workDir, true);
+
+            XmlDocument config = new XmlDocument();
+            config.Load(Path.Combine(workDir, "config.xml"));
+            Assert.Equal("example.org/notes", config.DocumentElement.GetAttribute("id"));
+            Assert.Equal(new[] { "http://www.api.example.org", "https://www.api.example.org", "widget://www.api.example.org" },
+                config.GetElementsByTagName("access").Cast<XmlElement>().Select(access => access.GetAttribute("origin")));
+            Assert.Contains("<html><head><link type=\"text/css\"", File.ReadAllText(Path.Combine(workDir, "about.html")));
+            Assert.Contains("src=\"operaSilentCompatibility.js\"></script></head>\n<body>about</body>", File.ReadAllText(Path.Combine(workDir, "about.html")));
         }
 
         [Fact]
@@ -88,6 +113,14 @@ namespace WidgetConverter.Tests
                 Assert.Contains(library == "UWA_Opera_Alone.js" ? "h.open(j,widget.proxify(g),true)" : "n.open(e.toUpperCase(),widget.proxify(f),this.options.async)", copied);
                 Assert.EndsWith("\r\nwidget.openURL = function (url) {return window.open(url);}", File.ReadAllText(Path.Combine(workDir, "operaPreferences.js")));
             }
+
+            // a page on one line: its version is found behind the scripts the converter puts on that line
+            string oneLine = Zip("oneLine.wgt", "config.xml", "<widget><widgetname>Clock</widgetname></widget>", "index.html",
+                "<html><head><script type=\"text/javascript\" src=\"http://uwa.netvibes.com/lib/c/UWA/js/UWA_Opera_Alone.js?v=208\"></script></head><body></body></html>");
+            string oneLineDir = Path.Combine(dir, "oneLine");
+            Directory.CreateDirectory(oneLineDir);
+            new OperaWidgetConverter(oneLine, oneLineDir, true);
+            Assert.Contains("<script type=\"text/javascript\" src=\"UWA_Opera_Alone.js\"></script>", File.ReadAllText(Path.Combine(oneLineDir, "index.html")));
         }
 
         [Fact]

@@ -544,7 +544,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                     }
 
                     List<param> paramList = new List<param>();
-                    foreach (XmlElement oPara in oFeature.ChildNodes)
+                    foreach (XmlNode oPara in oFeature.ChildNodes)
                     {
                         if (oPara.Name == "param" && oPara.Attributes.GetNamedItem("name") != null && oPara.Attributes.GetNamedItem("value") != null)
                         {
@@ -576,7 +576,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 string tmpName = string.Empty;
                 string tmpRevised = string.Empty;
 
-                foreach (XmlElement idEle in doc.GetElementsByTagName("id")[0].ChildNodes)
+                foreach (XmlNode idEle in doc.GetElementsByTagName("id")[0].ChildNodes)
                 {
                     if (idEle.Name == "name" && idEle.HasChildNodes && idEle.FirstChild.Value != null)
                     {
@@ -646,19 +646,19 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             {
                 // get the security child of the widget element
                 XmlNode xNodeWidget = doc.GetElementsByTagName("widget")[0];
-                foreach (XmlElement xEleSecurity in xNodeWidget.ChildNodes)
+                foreach (XmlNode xEleSecurity in xNodeWidget.ChildNodes)
                 {
                     if (xEleSecurity.Name == "security")
                     {
                         // go through the access childs of the security element and institute a access element with his host child in the new document
-                        foreach (XmlElement xEleAccess in xEleSecurity.ChildNodes)
+                        foreach (XmlNode xEleAccess in xEleSecurity.ChildNodes)
                         {
                             if (xEleAccess.Name == "access")
                             {
                                 // If the access element has no host child, an access element with href
                                 // "*" is created.
                                 bool textvalueIsAll = true;
-                                foreach (XmlElement xEleHost in xEleAccess.ChildNodes)
+                                foreach (XmlNode xEleHost in xEleAccess.ChildNodes)
                                 {
                                     if (xEleHost.Name == "host")
                                     {
@@ -675,7 +675,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                                 {
                                     // try to get the ports
                                     List<int> xPorts = new List<int>();
-                                    foreach (XmlElement xElePort in xEleAccess.ChildNodes)
+                                    foreach (XmlNode xElePort in xEleAccess.ChildNodes)
                                     {
                                         if (xElePort.Name == "port" && xElePort.HasChildNodes && xElePort.FirstChild.Value != null)
                                         {
@@ -699,7 +699,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
 
                                     // try to get the protocols
                                     List<string> xProtocols = new List<string>();
-                                    foreach (XmlElement xEleProtocol in xEleAccess.ChildNodes)
+                                    foreach (XmlNode xEleProtocol in xEleAccess.ChildNodes)
                                     {
                                         if (xEleProtocol.Name == "protocol" && xEleProtocol.HasChildNodes && xEleProtocol.FirstChild.Value != null)
                                         {
@@ -720,7 +720,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                                         xProtocols.Add("widget");
                                     }
 
-                                    foreach (XmlElement xEleHost in xEleAccess.ChildNodes)
+                                    foreach (XmlNode xEleHost in xEleAccess.ChildNodes)
                                     {
                                         if (xEleHost.Name == "host" && xEleHost.HasChildNodes && xEleHost.FirstChild.Value != null)
                                         {
@@ -771,7 +771,12 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             {
                 for (int b = 0; b < ipBlocks.Length; b++)
                 {
-                    ipBlocksInt[b] = Convert.ToInt32(ipBlocks[b]);
+                    // a host name of four labels is no address
+                    if (!int.TryParse(ipBlocks[b], out ipBlocksInt[b]))
+                    {
+                        return false;
+                    }
+
                     if (ipBlocksInt[0] == 10 && (ipBlocksInt[1] >= 0 && ipBlocksInt[1] <= 255) && (ipBlocksInt[2] >= 0 && ipBlocksInt[2] <= 255) && (ipBlocksInt[3] >= 0 && ipBlocksInt[3] <= 255))
                     {
                         return true;
@@ -1157,6 +1162,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 byte[] bytes = Convert.FromBase64String(imgContent);
                 MemoryStream ms = new MemoryStream(bytes, 0, bytes.Length);
                 ms.Write(bytes, 0, bytes.Length);
+                ms.Position = 0;
                 System.Drawing.Image image = System.Drawing.Image.FromStream(ms, true);
                 image.Save(Path.Combine(myConverter.defaultLocale.Folder, "igIconImage." + type));
             }

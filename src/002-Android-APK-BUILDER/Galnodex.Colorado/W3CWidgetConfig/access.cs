@@ -22,7 +22,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
         {
             XmlElement currEl = writeElement(ref doc, el, "access");
             writeAttribute(ref doc, currEl, "origin", origin);
-            writeAttribute(ref doc, currEl, "subdomain", subdomains);
+            writeAttribute(ref doc, currEl, "subdomains", subdomains);
         }
     }
 }

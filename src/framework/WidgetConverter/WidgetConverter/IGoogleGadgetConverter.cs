@@ -730,7 +730,7 @@ namespace Galnodex.Colorado
                                 {
                                     first = false;
                                 }
-                                else
+                                else if (Properties.Settings.Default.WookieAdaptation)
                                 {
                                     js = js + "||";
                                 }
