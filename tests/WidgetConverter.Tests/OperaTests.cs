@@ -14,6 +14,13 @@ namespace WidgetConverter.Tests
     {
         private const string operaNamespace = "https://widgets.example/projects/2012/colorado/w3c-widget/features/opera";
 
+        // converts a widget without questions into a working directory of its own
+        private void ConvertSilently(string widget, string workDir)
+        {
+            Directory.CreateDirectory(workDir);
+            new OperaWidgetConverter(widget, workDir, true);
+        }
+
         [Fact]
         public void OperaWidgetConvertsToW3CWidget()
         {
@@ -84,16 +91,16 @@ namespace WidgetConverter.Tests
                 "index.html", "<html>\n<head>\n<title>Notes</title>\n</head>\n<body></body>\n</html>\n",
                 "about.html", "<html>\n<body>about</body>\n</html>\n");
             string workDir = Path.Combine(dir, "notes");
-            Directory.CreateDirectory(workDir);
-            new OperaWidgetConverter(path, workDir, true);
+            ConvertSilently(path, workDir);
 
             XmlDocument config = new XmlDocument();
             config.Load(Path.Combine(workDir, "config.xml"));
             Assert.Equal("example.org/notes", config.DocumentElement.GetAttribute("id"));
             Assert.Equal(new[] { "http://www.api.example.org", "https://www.api.example.org", "widget://www.api.example.org" },
                 config.GetElementsByTagName("access").Cast<XmlElement>().Select(access => access.GetAttribute("origin")));
-            Assert.Contains("<html><head><link type=\"text/css\"", File.ReadAllText(Path.Combine(workDir, "about.html")));
-            Assert.Contains("src=\"operaSilentCompatibility.js\"></script></head>\n<body>about</body>", File.ReadAllText(Path.Combine(workDir, "about.html")));
+            string about = File.ReadAllText(Path.Combine(workDir, "about.html"));
+            Assert.Contains("<html><head><link type=\"text/css\"", about);
+            Assert.Contains("src=\"operaSilentCompatibility.js\"></script></head>\n<body>about</body>", about);
         }
 
         [Fact]
@@ -103,8 +110,7 @@ namespace WidgetConverter.Tests
             {
                 string path = OperaWidget(library + ".wgt", head: "<script type=\"text/javascript\" src=\"http://uwa.netvibes.com/lib/c/UWA/js/" + library + "?v=208\"></script>");
                 string workDir = Path.Combine(dir, library);
-                Directory.CreateDirectory(workDir);
-                new OperaWidgetConverter(path, workDir, true);
+                ConvertSilently(path, workDir);
 
                 Assert.Contains("<script type=\"text/javascript\" src=\"" + library + "\"></script>", File.ReadAllText(Path.Combine(workDir, "index.html")));
                 string copied = File.ReadAllText(Path.Combine(workDir, library));
@@ -118,8 +124,7 @@ namespace WidgetConverter.Tests
             string oneLine = Zip("oneLine.wgt", "config.xml", "<widget><widgetname>Clock</widgetname></widget>", "index.html",
                 "<html><head><script type=\"text/javascript\" src=\"http://uwa.netvibes.com/lib/c/UWA/js/UWA_Opera_Alone.js?v=208\"></script></head><body></body></html>");
             string oneLineDir = Path.Combine(dir, "oneLine");
-            Directory.CreateDirectory(oneLineDir);
-            new OperaWidgetConverter(oneLine, oneLineDir, true);
+            ConvertSilently(oneLine, oneLineDir);
             Assert.Contains("<script type=\"text/javascript\" src=\"UWA_Opera_Alone.js\"></script>", File.ReadAllText(Path.Combine(oneLineDir, "index.html")));
         }
 
