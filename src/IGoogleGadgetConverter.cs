@@ -1363,7 +1363,7 @@ namespace Galnodex.Colorado
                     foreach (XmlNode myElement in doc.GetElementsByTagName("name"))
                     {
                         string myLang = string.Empty;
-                        string myCount=string.Empty;
+                        string myCountry=string.Empty;
                         if (myElement.Attributes.GetNamedItem("xml:lang") == null
                             || myElement.Attributes.GetNamedItem("xml:lang").Value == string.Empty)
                         {
@@ -1386,8 +1386,8 @@ namespace Galnodex.Colorado
                             }
                             if (!exists)
                             {
-                                myCount = myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-')[myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-').Length - 1];
-                                myLang = myElement.Attributes.GetNamedItem("xml:lang").Value.Remove(myElement.Attributes.GetNamedItem("xml:lang").Value.Length - (myCount.Length + 1));
+                                myCountry = myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-')[myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-').Length - 1];
+                                myLang = myElement.Attributes.GetNamedItem("xml:lang").Value.Remove(myElement.Attributes.GetNamedItem("xml:lang").Value.Length - (myCountry.Length + 1));
                             }
                         }
 
@@ -1403,7 +1403,7 @@ namespace Galnodex.Colorado
                             {
                                 if (myLang == locale.Lang)
                                 {
-                                    if (myCount == locale.Country || myCount == string.Empty || myCount == "ALL")
+                                    if (myCountry == locale.Country || myCountry == string.Empty || myCountry == "ALL")
                                     {
                                         myValue = this.stringLocaleReplace(tempURL, locale);
                                     }                                    
@@ -1442,14 +1442,14 @@ namespace Galnodex.Colorado
                 }
 
                 //copy all available values
-                string tempURL = oldDoc.GetElementsByTagName("ModulePrefs")[0].Attributes.GetNamedItem("directory_title").Value;
-                if (tempURL.Contains("__MSG_"))
+                string tempTitle = oldDoc.GetElementsByTagName("ModulePrefs")[0].Attributes.GetNamedItem("directory_title").Value;
+                if (tempTitle.Contains("__MSG_"))
                 {
                     //for all available locales
                     foreach (XmlNode myElement in doc.GetElementsByTagName("name"))
                     {
                         string myLang = string.Empty;
-                        string myCount = string.Empty;
+                        string myCountry = string.Empty;
                         if (myElement.Attributes.GetNamedItem("xml:lang") == null
                         || myElement.Attributes.GetNamedItem("xml:lang").Value == string.Empty)
                         {
@@ -1472,8 +1472,8 @@ namespace Galnodex.Colorado
                             }
                             if (!exists)
                             {
-                                myCount = myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-')[myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-').Length - 1];
-                                myLang = myElement.Attributes.GetNamedItem("xml:lang").Value.Remove(myElement.Attributes.GetNamedItem("xml:lang").Value.Length - (myCount.Length + 1));
+                                myCountry = myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-')[myElement.Attributes.GetNamedItem("xml:lang").Value.Split('-').Length - 1];
+                                myLang = myElement.Attributes.GetNamedItem("xml:lang").Value.Remove(myElement.Attributes.GetNamedItem("xml:lang").Value.Length - (myCountry.Length + 1));
                             }
                         }
 
@@ -1481,7 +1481,7 @@ namespace Galnodex.Colorado
                         string myValue = string.Empty;
                         if (myLang == "ALL")
                         {
-                            myValue = this.stringLocaleReplace(tempURL, defaultLocale);
+                            myValue = this.stringLocaleReplace(tempTitle, defaultLocale);
                         }
                         else
                         {
@@ -1489,9 +1489,9 @@ namespace Galnodex.Colorado
                             {
                                 if (myLang == locale.Lang)
                                 {
-                                    if (myCount == locale.Country || myCount == string.Empty || myCount == "ALL")
+                                    if (myCountry == locale.Country || myCountry == string.Empty || myCountry == "ALL")
                                     {
-                                        myValue = this.stringLocaleReplace(tempURL, locale);
+                                        myValue = this.stringLocaleReplace(tempTitle, locale);
                                     }
                                 }
                             }
@@ -1506,7 +1506,7 @@ namespace Galnodex.Colorado
                     //expanding element
                     foreach (XmlNode myElement in doc.GetElementsByTagName("name"))
                     {
-                        this.addAttr(ref doc, myElement, "directory", tempURL, igPropExNS);
+                        this.addAttr(ref doc, myElement, "directory", tempTitle, igPropExNS);
                     }
                 }
             }
@@ -1517,10 +1517,10 @@ namespace Galnodex.Colorado
         private void convertJSNode(HtmlAgilityPack.HtmlNode jsNode, HtmlAgilityPack.HtmlDocument htmlFile, IGoogleGadgetLocale locale)
         {
             //get node innertext
-            string jsNodeT = jsNode.InnerText;
+            string jsNodeText = jsNode.InnerText;
 
             //add text node in script tags
-            HtmlAgilityPack.HtmlTextNode textNode = htmlFile.CreateTextNode(jsNodeT);
+            HtmlAgilityPack.HtmlTextNode textNode = htmlFile.CreateTextNode(jsNodeText);
             jsNode.ReplaceChild(textNode, jsNode.FirstChild);
         }
 

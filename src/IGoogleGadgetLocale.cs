@@ -85,8 +85,8 @@ namespace Galnodex.Colorado {
                 if (!url.Contains("://"))                   
                     url = "http://www.google.com/ig/modules/"+url;
 
-				bool gosub = this.loadXML(url, ref doc);
-				if(!gosub) {
+				bool loaded = this.loadXML(url, ref doc);
+				if(!loaded) {
 					throw new System.Exception("Can´t load the message bundle file. Please check that url is valid. Url: " + url);
 				}
 				if(doc.GetElementsByTagName("messagebundle").Count == 1) {

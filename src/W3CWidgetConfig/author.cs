@@ -22,16 +22,16 @@ namespace Galnodex.Colorado.W3CWidgetConfig
         internal void toXML(ref XmlDocument doc, XmlElement el)
         {
             // element start
-            XmlElement a = writeElement(ref doc, el, "author");
+            XmlElement authorEl = writeElement(ref doc, el, "author");
             // write node
-            writeContentTextNode(ref doc, a, this.content);
-            writeAttribute(ref doc, a, "href", href);
-            writeAttribute(ref doc, a, "email", email);
+            writeContentTextNode(ref doc, authorEl, this.content);
+            writeAttribute(ref doc, authorEl, "href", href);
+            writeAttribute(ref doc, authorEl, "email", email);
             //children
 
             foreach (span span in spanList)
             {
-                span.toXML(ref doc, a);
+                span.toXML(ref doc, authorEl);
             }
 
         }

@@ -20,8 +20,8 @@ namespace Galnodex.Colorado.W3CWidgetConfig {
             writeAttribute(ref doc, licenseEl, "xml:lang", xml_lang);
             writeAttribute(ref doc, licenseEl, "dir", dirValuesToString(dir));
             writeAttribute(ref doc, licenseEl, "href", href);
-            foreach(span el1 in spanList) {
-                el1.toXML(ref doc, licenseEl);
+            foreach(span mySpan in spanList) {
+                mySpan.toXML(ref doc, licenseEl);
             }
         } 
     }

@@ -23,8 +23,8 @@ namespace Galnodex.Colorado.W3CWidgetConfig {
             writeAttribute(ref doc, nameEl, "xml:lang", xml_lang);
             writeAttribute(ref doc, nameEl, "dir", dirValuesToString(dir));
             writeAttribute(ref doc, nameEl, "short", shortName);
-            foreach(span el1 in spanList) {
-                el1.toXML(ref doc, nameEl);
+            foreach(span mySpan in spanList) {
+                mySpan.toXML(ref doc, nameEl);
             }
         }
     }

@@ -75,7 +75,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
         /// </summary>
         private List<access> accessList = new List<access>();
 
-        #region EIeCi ElementProperties
+        #region ElementProperties
         private string xml_lang = string.Empty;
         
         private dirValues dir = dirValues.undef;
@@ -91,7 +91,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
         private string viewmodes = string.Empty;
 
         private string defaultlocale = string.Empty;
-        #endregion EIeCi ElementProperties
+        #endregion ElementProperties
 
         #region Constructors
         /// <summary>
@@ -880,11 +880,11 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 thumbnailFilename = myConverter.copyFiles(doc, "ModulePrefs", "thumbnail");
                 if (thumbnailFilename != string.Empty)
                 {
-                    int tFilenameH = 0;
-                    int tFilenameW = 0;
-                    if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, thumbnailFilename), ref tFilenameW, ref tFilenameH))
+                    int thumbH = 0;
+                    int thumbW = 0;
+                    if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, thumbnailFilename), ref thumbW, ref thumbH))
                     {
-                        icon tmpIcon2 = new icon(thumbnailFilename, tFilenameW, tFilenameH);
+                        icon tmpIcon2 = new icon(thumbnailFilename, thumbW, thumbH);
                         this.iconList.Add(tmpIcon2);
                     }
                 }
@@ -949,24 +949,24 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                     }
                     else
                     {
-                        string imgFileextenion = imgType.Split('/')[imgType.Split('/').Length - 1];
+                        string imgFileExtension = imgType.Split('/')[imgType.Split('/').Length - 1];
 
                         if (myConverter.silentmode)
                         {
                             // save image with file extension and add icon element
-                            if (!this.igSaveAndSetIcon(imgFileextenion, imgContent, myConverter))
+                            if (!this.igSaveAndSetIcon(imgFileExtension, imgContent, myConverter))
                             {
                                 throw new Exception("Error with the base64 encoded image, which is stored in the IGoogle Gadget file as icon element.");
                             }
                         }
                         else
                         {
-                            RequestForm myForm = new RequestForm(igBase64Image + igBase64ImageDetected, string.Empty, imgFileextenion);
+                            RequestForm myForm = new RequestForm(igBase64Image + igBase64ImageDetected, string.Empty, imgFileExtension);
                             myForm.ShowDialog();
                             if (myForm.abord)
                             {
                                 // save image with file extension and add icon element
-                                if (!this.igSaveAndSetIcon(imgFileextenion, imgContent, myConverter))
+                                if (!this.igSaveAndSetIcon(imgFileExtension, imgContent, myConverter))
                                 {
                                     throw new Exception("Error with the base64 encoded image, which is stored in the IGoogle Gadget file as icon element.");
                                 }
@@ -1172,11 +1172,11 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 return false;
             }
 
-            int tFilenameH = 0;
-            int tFilenameW = 0;
-            if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, "igIconImage." + type), ref tFilenameW, ref tFilenameH))
+            int iconH = 0;
+            int iconW = 0;
+            if (myConverter.getImgSize(Path.Combine(myConverter.defaultLocale.Folder, "igIconImage." + type), ref iconW, ref iconH))
             {
-                icon tmpIcon = new icon("igIconImage." + type, tFilenameW, tFilenameH);
+                icon tmpIcon = new icon("igIconImage." + type, iconW, iconH);
                 this.iconList.Add(tmpIcon);
             }
 
@@ -1221,10 +1221,10 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             }
 
             /* part 2: The Content-Tag with the views attribute of the widget are declarate, so go throug all Contens Tags and get the attrName attribute at first from home view, then from default view, at last from other and if those are failed, get the default value */
-            XmlNodeList allConElmens = doc.GetElementsByTagName("Content");
+            XmlNodeList allContentElements = doc.GetElementsByTagName("Content");
 
             /* part 2.1 get the home view */
-            foreach (XmlNode oneCon in allConElmens)
+            foreach (XmlNode oneCon in allContentElements)
             {
                 if (oneCon.Attributes.GetNamedItem("view") != null && oneCon.Attributes.GetNamedItem("view").Value.Contains("home"))
                 {
@@ -1249,7 +1249,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             }
 
             /* part 2.2: get the default view */
-            foreach (XmlNode oneCon in allConElmens)
+            foreach (XmlNode oneCon in allContentElements)
             {
                 if (oneCon.Attributes.GetNamedItem("view") != null && oneCon.Attributes.GetNamedItem("view").Value.Contains("default"))
                 {
@@ -1274,7 +1274,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             }
 
             /* part 2.3: get the other value */
-            foreach (XmlNode oneCon in allConElmens)
+            foreach (XmlNode oneCon in allContentElements)
             {
                 if (oneCon.Attributes.GetNamedItem(attrName) != null && oneCon.Attributes.GetNamedItem(attrName).Value != string.Empty)
                 {
@@ -1349,47 +1349,47 @@ namespace Galnodex.Colorado.W3CWidgetConfig
         {
             /* Big part of the interoperability, metadata of the widget */
             
-            int tmpIconInt = 0;
+            int tmpIconWidth = 0;
             int tmpIconHeight = 0;
             
             /* Link tags, icons of the widget */
             HtmlNodeCollection linkCol = doc.DocumentNode.SelectNodes("//link");
-            foreach (HtmlNode links in linkCol)
+            foreach (HtmlNode link in linkCol)
             {
-                if ((links.Attributes["rel"] != null) && (links.Attributes["rel"].Value == "icon"))
+                if ((link.Attributes["rel"] != null) && (link.Attributes["rel"].Value == "icon"))
                 {
-                    if ((links.Attributes["href"] != null) && (links.Attributes["href"].Value != string.Empty))
+                    if ((link.Attributes["href"] != null) && (link.Attributes["href"].Value != string.Empty))
                     {
-                        string iconurl = links.Attributes["href"].Value;
+                        string iconurl = link.Attributes["href"].Value;
                         string iconFilename = iconurl.Split('/')[iconurl.Split('/').Length - 1];
                         if (!downloadFile(iconurl, Path.Combine(myConverter.myWorkDir, iconFilename)))
                         {
                             throw new Exception(downloadErrorText + iconurl);
                         }
 
-                        if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, iconFilename), ref tmpIconInt, ref tmpIconHeight))
+                        if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, iconFilename), ref tmpIconWidth, ref tmpIconHeight))
                         {
-                            this.iconList.Add(new icon(iconFilename, tmpIconInt, tmpIconHeight));
+                            this.iconList.Add(new icon(iconFilename, tmpIconWidth, tmpIconHeight));
                         }
 
                         myConverter.iconFilename = iconFilename;
                     }
                 }
 
-                if ((links.Attributes["rel"] != null) && (links.Attributes["rel"].Value == "rich-icon"))
+                if ((link.Attributes["rel"] != null) && (link.Attributes["rel"].Value == "rich-icon"))
                 {
-                    if ((links.Attributes["href"] != null) && (links.Attributes["href"].Value != string.Empty))
+                    if ((link.Attributes["href"] != null) && (link.Attributes["href"].Value != string.Empty))
                     {
-                        string iconurl = links.Attributes["href"].Value;
+                        string iconurl = link.Attributes["href"].Value;
                         string iconFilename = iconurl.Split('/')[iconurl.Split('/').Length - 1];
                         if (!downloadFile(iconurl, Path.Combine(myConverter.myWorkDir, iconFilename)))
                         {
                             throw new Exception(downloadErrorText + iconurl);
                         }
 
-                        if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, iconFilename), ref tmpIconInt, ref tmpIconHeight))
+                        if (myConverter.getImgSize(Path.Combine(myConverter.myWorkDir, iconFilename), ref tmpIconWidth, ref tmpIconHeight))
                         {
-                            this.iconList.Add(new icon(iconFilename, tmpIconInt, tmpIconHeight));
+                            this.iconList.Add(new icon(iconFilename, tmpIconWidth, tmpIconHeight));
                         }
 
                         myConverter.richiconFilename = iconFilename;
@@ -1398,13 +1398,13 @@ namespace Galnodex.Colorado.W3CWidgetConfig
             }
 
             /* Meta tags, many metadata of the widget */
-            HtmlNodeCollection metaNdeCol = doc.DocumentNode.SelectNodes("//meta");
+            HtmlNodeCollection metaNodeCol = doc.DocumentNode.SelectNodes("//meta");
 
             string authorName = string.Empty;
             string authorEmail = string.Empty;
             string authorHref = string.Empty;
 
-            foreach (HtmlNode oneNode in metaNdeCol)
+            foreach (HtmlNode oneNode in metaNodeCol)
             {
                 if ((oneNode.Attributes["name"] != null) && (oneNode.Attributes["content"] != null))
                 {
@@ -1474,7 +1474,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                             if (myConverter.richiconFilename == string.Empty)
                             {
                                 // thumb in widget = std icon
-                                if (this.uwaVastDistance(tmpIconInt, thumbW, imgSizeDist) || this.uwaVastDistance(tmpIconHeight, thumbH, imgSizeDist) || (this.uwaVastDistance(tmpIconInt, tmpIconHeight, 20) && this.uwaVastDistance(tmpIconHeight, thumbH, 20)))
+                                if (this.uwaVastDistance(tmpIconWidth, thumbW, imgSizeDist) || this.uwaVastDistance(tmpIconHeight, thumbH, imgSizeDist) || (this.uwaVastDistance(tmpIconWidth, tmpIconHeight, 20) && this.uwaVastDistance(tmpIconHeight, thumbH, 20)))
                                 {
                                     this.iconList.Add(new icon(thumbname, thumbW, thumbH));
                                     continue;
