@@ -5,8 +5,7 @@ namespace Galnodex.Colorado {
 	internal class ConvertFinish {
 		public ConvertFinish() {}
 		internal string finishConversion(string myWorkDir, string name) {
-			string name1 = name;
-			string[] subnametemp = name1.Split('.');
+			string[] subnametemp = name.Split('.');
 			string subname = string.Empty;
 			for(int i = 0; i < subnametemp.Length-1; i++) {
 				subname += subnametemp[i];

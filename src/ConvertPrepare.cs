@@ -51,17 +51,17 @@ namespace Galnodex.Colorado
                     {
                         case widgetFormat.opera:
                             {
-                                OperaWidgetConverter widgetconverter = new OperaWidgetConverter(path, currWorkingDir, false);
+                                new OperaWidgetConverter(path, currWorkingDir, false);
                             }
                             break;
                         case widgetFormat.igoogle:
                             {
-                                IGoogleGadgetConverter gadgetconverter = new IGoogleGadgetConverter(path, currWorkingDir, false);
+                                new IGoogleGadgetConverter(path, currWorkingDir, false);
                             }
                             break;
                         case widgetFormat.uwa:
                             {
-                                UWAWidgetConverter converter = new UWAWidgetConverter(path, currWorkingDir, false);
+                                new UWAWidgetConverter(path, currWorkingDir, false);
                             }
                             break;
                         default:
@@ -142,17 +142,17 @@ namespace Galnodex.Colorado
                         {
                             case widgetFormat.opera:
                                 {
-                                    OperaWidgetConverter widgetconverteropera = new OperaWidgetConverter(widget, currWorkingDir,true);
+                                    new OperaWidgetConverter(widget, currWorkingDir,true);
                                 }
                                 break;
                             case widgetFormat.igoogle:
                                 {
-                                    IGoogleGadgetConverter widgetconvertergoogle = new IGoogleGadgetConverter(widget, currWorkingDir, true);
+                                    new IGoogleGadgetConverter(widget, currWorkingDir, true);
                                 }
                                 break;
                             case widgetFormat.uwa:
                                 {
-                                    UWAWidgetConverter converter = new UWAWidgetConverter(widget, currWorkingDir, true);
+                                    new UWAWidgetConverter(widget, currWorkingDir, true);
                                 }
                                 break;
                             default:

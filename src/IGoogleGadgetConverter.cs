@@ -65,8 +65,7 @@ namespace Galnodex.Colorado
 
             //create w3c config document
             widget w3cwidget = new widget(doc, this);
-            XmlDocument newdoc = new XmlDocument();
-            newdoc = w3cwidget.getXML();
+            XmlDocument newdoc = w3cwidget.getXML();
 
             //extend w3c document from old gadget
             screenshotAttrEx(ref newdoc, doc);            
@@ -436,7 +435,7 @@ namespace Galnodex.Colorado
                 {
                     //in some v3 gadgets we find __MSG_(siteTitle) strings. 
                     //not conform, but convertible
-                    if ((((IEnumerable<char>)text.Substring(pos, end - pos - 1)).Contains(' ')))
+                    if (text.Substring(pos, end - pos - 1).Contains(' '))
                     {
                         end -= 1;
                     }
@@ -449,7 +448,7 @@ namespace Galnodex.Colorado
                 string key = text.Substring(pos, end - pos);
 
                 //parse __MSG_(siteTitle) strings
-                if (((IEnumerable<char>)key).Contains(' '))
+                if (key.Contains(' '))
                 {
                     end = pos;
                     while (char.IsLetterOrDigit(text[end]) || text[end] == '_') ++end;
@@ -716,7 +715,6 @@ namespace Galnodex.Colorado
                     text = text.Substring(0, pos) + "gadgets.util.runOnLoadHandlers();" + text.Substring(pos);
 
                     //here doc is the old doc
-                    bool br = false;
                     string js = "if(";
                     bool first = true;
                     foreach (IGoogleGadgetUserPref up in allUserprefs)
@@ -739,7 +737,6 @@ namespace Galnodex.Colorado
                                     js = js + "window.parent.widget.preferences['" + up.name + "']==''"
                                                 + "||window.parent.widget.preferences['" + up.name + "']=='change pls'";
                                 }
-                                br = true;
                             }
                         }
                     }
@@ -834,13 +831,9 @@ namespace Galnodex.Colorado
             searchText = "<title>iGoogleGadget</title>";
             pos = searchNextPos(text, searchText, 0);
             pos = pos + searchText.Length;
-            {
-                String text1 = "\r\n";
-                text1 = text1 + jsCompatibilityAPI(newDoc);
-                text1 = text1 + "<script type=\"text/javascript\" src=\"iGoogleLocaliseFile.js\"></script>\r\n";
-                newHeadText = text1;
-                text = text.Substring(0, pos) + "<script type=\"text/javascript\" src=\"iGoogleWidgetMode.js\"></script>\r\n" + text.Substring(pos + 1);
-            }
+            newHeadText = "\r\n" + jsCompatibilityAPI(newDoc)
+                + "<script type=\"text/javascript\" src=\"iGoogleLocaliseFile.js\"></script>\r\n";
+            text = text.Substring(0, pos) + "<script type=\"text/javascript\" src=\"iGoogleWidgetMode.js\"></script>\r\n" + text.Substring(pos + 1);
 
             //adaptation for WAC
             int widthValue=widgetWidth;

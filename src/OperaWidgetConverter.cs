@@ -370,7 +370,7 @@ namespace Galnodex.Colorado
 
             foreach (FileInfo fi in diSource.GetFiles())
             {
-                fi.CopyTo(Path.Combine(target.ToString(), fi.Name), true);
+                fi.CopyTo(Path.Combine(target, fi.Name), true);
             }
 
             foreach (DirectoryInfo di in diSource.GetDirectories())

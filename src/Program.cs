@@ -26,7 +26,7 @@ namespace Galnodex.Colorado
                         
             Properties.Settings.Default.IncludeDir = currdir+"resources";
             Properties.Settings.Default.WorkDirNameLength = 20;
-            Properties.Settings.Default.WorkingDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal).ToString(), "WidgetConverter", "WorkingDir");
+            Properties.Settings.Default.WorkingDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "WidgetConverter", "WorkingDir");
             
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

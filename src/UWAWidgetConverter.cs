@@ -141,7 +141,7 @@ namespace Galnodex.Colorado
             // only adding the namespace one time
             if (!nsExtension)
             {
-                addAttr(ref doc, "widget", "xmlns:uwa", uwaPropExNS);
+                addAttr(ref doc, "widget", "xmlns:" + namespacePrefix, uwaPropExNS);
                 nsExtension = true;
             }
 
@@ -160,7 +160,7 @@ namespace Galnodex.Colorado
             // only adding the namespace one time
             if (!nsExtension)
             {
-                addAttr(ref doc, "widget", "xmlns:uwa", uwaPropExNS);
+                addAttr(ref doc, "widget", "xmlns:" + namespacePrefix, uwaPropExNS);
                 nsExtension = true;
             }
 
@@ -193,7 +193,7 @@ namespace Galnodex.Colorado
                 // only adding the namespace one time
                 if (!nsExtension)
                 {
-                    addAttr(ref doc, "widget", "xmlns:uwa", uwaPropExNS);
+                    addAttr(ref doc, "widget", "xmlns:" + namespacePrefix, uwaPropExNS);
                     nsExtension = true;
                 }
 
@@ -249,7 +249,7 @@ namespace Galnodex.Colorado
             // change the de uwa css file link to the standalone css file
             if (doc.DocumentNode.SelectNodes("//link [@rel='stylesheet' and @type='text/css' and @href='http://www.netvibes.com/themes/uwa/style.css']") == null)
             {
-                var head = doc.DocumentNode.SelectNodes("//head")[(int)0];
+                var head = doc.DocumentNode.SelectNodes("//head")[0];
                 var link = doc.CreateElement("link");
                 link.Attributes.Add("rel", "stylesheet");
                 link.Attributes.Add("type", "text/css");
@@ -282,7 +282,7 @@ namespace Galnodex.Colorado
             // replacing the uwa load.js file link to the standalone js file
             if (doc.DocumentNode.SelectNodes("//script [@type='text/javascript' and @src='http://www.netvibes.com/js/UWA/load.js.php?env=Standalone']") == null)
             {
-                var head = doc.DocumentNode.SelectNodes("//head")[(int)0];
+                var head = doc.DocumentNode.SelectNodes("//head")[0];
                 var script = doc.CreateElement("script");
                 script.Attributes.Add("type", "text/javascript");
                 script.Attributes.Add("src", "load.js");

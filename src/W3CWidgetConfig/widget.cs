@@ -932,7 +932,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                         }
                         else
                         {
-                            RequestForm myForm = new RequestForm("The converter needs the image type (file extension) of the base64 encoded image, which is stored in the IGoogle Gadget file as icon element.", string.Empty, string.Empty);
+                            RequestForm myForm = new RequestForm(igBase64Image, string.Empty, string.Empty);
                             myForm.ShowDialog();
                             if (myForm.abord)
                             {
