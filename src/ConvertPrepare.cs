@@ -129,6 +129,11 @@ namespace Galnodex.Colorado
                     {
                         currWorkingDir = Path.Combine(Properties.Settings.Default.WorkingDir, split[split.Length - 1] + "_" + now);
                     }
+                    // a widget of the same name converted within the same second gets a working directory of its own
+                    while (Directory.Exists(currWorkingDir))
+                    {
+                        currWorkingDir = currWorkingDir + "_";
+                    }
                     Directory.CreateDirectory(currWorkingDir);
 
                     log = log + split[split.Length - 1] + ":\r\n";

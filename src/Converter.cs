@@ -170,6 +170,7 @@ namespace Galnodex.Colorado
 
             width = img.Width;
             height = img.Height;
+            img.Dispose();
 
             return true;
         }
@@ -341,7 +342,7 @@ namespace Galnodex.Colorado
             for (; helppos < text.Length && (text[helppos] == '\n' || text[helppos] == ' ' || text[helppos] == '\t' || text[helppos] == '\r'); helppos++) ;
 
             // if no call param distinction, return length of function name
-            if (text[helppos] != '(')
+            if (helppos >= text.Length || text[helppos] != '(')
             {
                 return (helppos - 1);
             }
@@ -404,7 +405,7 @@ namespace Galnodex.Colorado
             List<string> paramList = new List<string>();
 
             // if no call param distinction, return empty list
-            if (text[helppos] != '(')
+            if (helppos >= text.Length || text[helppos] != '(')
             {
                 return paramList;
             }
@@ -534,13 +535,14 @@ namespace Galnodex.Colorado
         // Helperfunction for downloading a file from the specified uri and saving it to the given path
         internal bool downloadFile(string url, string path)
         {
-            System.Net.WebClient wc = new System.Net.WebClient();
-
             if (!File.Exists(path))
             {
                 try
                 {
-                    wc.DownloadFile(url, path);
+                    using (System.Net.WebClient wc = new System.Net.WebClient())
+                    {
+                        wc.DownloadFile(url, path);
+                    }
                 }
                 catch (WebException)
                 {

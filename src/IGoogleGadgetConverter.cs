@@ -822,7 +822,8 @@ namespace Galnodex.Colorado
                 else
                 {
                     //wenn kein default auftaucht als default setzen
-                    content = "\r\n document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGoogledefaultModeContent.html\");";
+                    // before the decisions for the views, so that they still choose their pages
+                    content = "\r\n document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGoogledefaultModeContent.html\");" + content;
                 }
             }
             text = text.Substring(0, pos) + content + text.Substring(pos);

@@ -125,7 +125,10 @@ namespace Galnodex.Colorado {
 					if(el.Attributes.GetNamedItem("desc") != null) {
 						content = el.Attributes.GetNamedItem("desc").Value;
 					}
-					this.msgs.Add(name, content);
+					if(el.FirstChild != null && el.FirstChild.NodeType == XmlNodeType.Text) {
+						content = el.FirstChild.Value;
+					}
+					this.msgs[name] = content;
 				}
 			}
 			this.folder = workDir;

@@ -165,7 +165,7 @@ namespace Galnodex.Colorado {
 			if(File.Exists(this.path)) {
 				ConvertPrepare cp = new ConvertPrepare(this.path);
 				if(this.radioButton3.Checked) {
-					if(path.Split('.')[path.Split('.').Length-1] == "txt") {
+					if(path.Split('.')[path.Split('.').Length-1].ToLower() == "txt") {
 						cp.readMultipleConfig();
 					}
 					else {

@@ -399,7 +399,7 @@ namespace Galnodex.Colorado
             foreach (string file in files)
             {
                 tmp = file.Split('.')[(file.Split('.').Length - 1)];
-                if (tmp == extension)
+                if (tmp.ToLower() == extension)
                 {
                     outputFiles.Add(file);
                 }
@@ -1458,8 +1458,8 @@ namespace Galnodex.Colorado
             else
                 addFeature = true;
 
-            // An occured changed is always changed.
-            if (changed)
+            // An occured changed is always changed, so is the replacement the user kept by aborting.
+            if (changed || text != text_backup)
                 output = true;
 
             return output;
@@ -1503,6 +1503,7 @@ namespace Galnodex.Colorado
         private bool convertJSManualDelete(ref string text, int pos, string searchcode, string showtext, string newText, bool changed, string filename)
         {
             bool output = false;
+            string text_backup = text;
 
             if (newText != string.Empty)
                 text = text.Substring(0, pos) + newText + text.Substring((getJSEndOfFunction(text, pos, searchcode, filename) + 1), (text.Length - (getJSEndOfFunction(text, pos, searchcode, filename) + 1)));
@@ -1549,8 +1550,8 @@ namespace Galnodex.Colorado
             else
                 addFeature = true;
 
-            // An occured changed is always changed.
-            if (changed)
+            // An occured changed is always changed, so is the replacement the user kept by aborting.
+            if (changed || text != text_backup)
                 output = true;
 
             return output;
@@ -1686,6 +1687,8 @@ namespace Galnodex.Colorado
                     // get object name
                     // search for "="
                     last_pos -= 3;
+                    if (last_pos < 0)
+                        file_end = true;
                     while ((last_pos >= 0) && ((content[last_pos] == '\n') || (content[last_pos] == ' ') || (content[last_pos] == '\t') || (content[last_pos] == '\r')))
                     {
                         last_pos--;

@@ -184,6 +184,11 @@ namespace Galnodex.Colorado
             {
                 if (meta_keyword.Attributes["name"] != null && meta_keyword.Attributes["name"].Value == "keywords" && meta_keyword.Attributes["content"] != null)
                 {
+                    // the keywords of several meta tags are kept apart
+                    if (keywordsStr != string.Empty)
+                    {
+                        keywordsStr += ", ";
+                    }
                     keywordsStr += meta_keyword.Attributes["content"].Value;
                 }
             }

@@ -127,13 +127,14 @@ namespace Galnodex.Colorado.W3CWidgetConfig
         // Helperfunction for downloading a file from the specified uri and saving it to the given path
         internal bool downloadFile(string url, string path)
         {
-            System.Net.WebClient wc = new System.Net.WebClient();
-
             if (!System.IO.File.Exists(path))
             {
                 try
                 {
-                    wc.DownloadFile(url, path);
+                    using (System.Net.WebClient wc = new System.Net.WebClient())
+                    {
+                        wc.DownloadFile(url, path);
+                    }
                 }
                 catch (System.Net.WebException)
                 {

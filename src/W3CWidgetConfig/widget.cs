@@ -854,10 +854,13 @@ namespace Galnodex.Colorado.W3CWidgetConfig
 
             /* Big part of the widget, the language information with the localized widget name */
             Dictionary<IGoogleGadgetLocale, string> localizedName = igGetLocalizedContent(doc, "title", myConverter);
-            foreach (KeyValuePair<IGoogleGadgetLocale, string> nPair in localizedName)
+            if (localizedName != null)
             {
-                name tmpName = new name(igXmlLang(nPair.Key), nPair.Key.Dir, string.Empty, nPair.Value);
-                this.nameList.Add(tmpName);
+                foreach (KeyValuePair<IGoogleGadgetLocale, string> nPair in localizedName)
+                {
+                    name tmpName = new name(igXmlLang(nPair.Key), nPair.Key.Dir, string.Empty, nPair.Value);
+                    this.nameList.Add(tmpName);
+                }
             }
 
             /* Big part of the widget, the language information with the localized widget description */
@@ -898,7 +901,7 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 }
             }
 
-            if (doc.GetElementsByTagName("Icon").Count > 0 && doc.GetElementsByTagName("Icon")[0].FirstChild.NodeType == XmlNodeType.Text && doc.GetElementsByTagName("Icon")[0].FirstChild.Value != string.Empty)
+            if (doc.GetElementsByTagName("Icon").Count > 0 && doc.GetElementsByTagName("Icon")[0].FirstChild != null && doc.GetElementsByTagName("Icon")[0].FirstChild.NodeType == XmlNodeType.Text && doc.GetElementsByTagName("Icon")[0].FirstChild.Value != string.Empty)
             {
                 if (doc.GetElementsByTagName("Icon")[0].Attributes.GetNamedItem("mode") == null || doc.GetElementsByTagName("Icon")[0].Attributes.GetNamedItem("mode").Value != "base64")
                 {
@@ -1165,6 +1168,8 @@ namespace Galnodex.Colorado.W3CWidgetConfig
                 ms.Position = 0;
                 System.Drawing.Image image = System.Drawing.Image.FromStream(ms, true);
                 image.Save(Path.Combine(myConverter.defaultLocale.Folder, "igIconImage." + type));
+                image.Dispose();
+                ms.Dispose();
             }
             catch
             {

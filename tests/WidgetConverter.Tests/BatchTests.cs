@@ -55,5 +55,21 @@ namespace WidgetConverter.Tests
             Assert.StartsWith("Successfully converted 1 of 1 files", File.ReadAllText(Path.Combine(dir, "kept", "log.txt")));
             Assert.Equal("an older conversion", File.ReadAllText(existing));
         }
+
+        [Fact]
+        public void WidgetsOfTheSameNameInSubfoldersGetWorkingDirectoriesOfTheirOwn()
+        {
+            // four conversions take less than two seconds, so at least two of them start within the same second
+            foreach (string folder in new[] { "a", "b", "c", "d" })
+            {
+                UWAWidget("in/" + folder + "/uwa.html");
+            }
+            using (new Dialogs())
+            {
+                new ConvertPrepare(Write("same.txt", "widgetinput = " + Path.Combine(dir, "in") + "\nsearchoption = AllDirectories\nwidgetworkdelete = false\n")).readMultipleConfig();
+            }
+            Assert.StartsWith("Successfully converted 4 of 4 files", File.ReadAllText(Path.Combine(dir, "in", "log.txt")));
+            Assert.Equal(4, Directory.GetFiles(Settings.Default.WorkingDir, "uwa.wgt", SearchOption.AllDirectories).Length);
+        }
     }
 }

@@ -78,6 +78,12 @@ namespace WidgetConverter.Tests
             Assert.Equal("Bonjour / nur deutsch / ", converter.stringLocaleReplace("__MSG_hello__ / __MSG_only_de__ / __MSG_missing__", fr));
             Assert.Contains("\"only_de\":\"nur%20deutsch\"", File.ReadAllText(Path.Combine(workDir, "locales", "fr", "iGoogleLocaliseFile.js")));
 
+            // a message of the bundle given again in the Locale element takes the Locale's text
+            string inline = Write("inline.xml", File.ReadAllText(Path.Combine(dir, "weather.xml")).Replace("\"/></ModulePrefs>",
+                "\"><msg name=\"city\" desc=\"the city asked for\">Commune</msg></Locale></ModulePrefs>"));
+            IGoogleGadgetConverter inlineConverter = ConvertSilently(inline, Path.Combine(dir, "inline"));
+            Assert.Equal("Commune", inlineConverter.stringLocaleReplace("__MSG_city__", inlineConverter.allLocales.Single(locale => locale.Lang == "fr")));
+
             converter.silentmode = false;
             using (Dialogs dialogs = new Dialogs((text, value) => "typed"))
             {
@@ -112,6 +118,24 @@ namespace WidgetConverter.Tests
             Func<string, string> page = view => File.ReadAllText(Path.Combine(twoViews, "locales", "fr", "iGoogle" + view + "ModeContent.html"));
             Assert.True(page("profile").Contains("<p>both</p>") && page("home").Contains("<p>both</p>") && page("default").Contains("<p>both</p>"));
             Assert.DoesNotContain("<p>both</p>", page("canvas"));
+
+            // a content without a view after a view's content: the default page is set first, the view's page then
+            string viewThenDefault = Path.Combine(dir, "viewThenDefault");
+            ConvertSilently(IGoogleGadget("viewThenDefault.xml", "<Content type=\"html\" view=\"canvas\"><![CDATA[<p>big</p>]]></Content><Content type=\"html\"><![CDATA[<p>small</p>]]></Content>"), viewThenDefault);
+            Assert.Contains("\r\n document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGoogledefaultModeContent.html\");\r\nif(myWidgetModeGetter() == \"canvas\") document.getElementById(\"iGoogleModeContent\").setAttribute(\"src\", \"iGooglecanvasModeContent.html\");",
+                File.ReadAllText(Path.Combine(viewThenDefault, "index.html")));
+        }
+
+        [Fact]
+        public void GadgetWithoutTitleAndWithAnEmptyIconConverts()
+        {
+            string workDir = Path.Combine(dir, "untitled");
+            ConvertSilently(Write("untitled.xml", "<Module><ModulePrefs height=\"200\" width=\"300\"><Icon/></ModulePrefs>"
+                + "<Content type=\"html\"><![CDATA[<p>hi</p>]]></Content></Module>"), workDir);
+            XmlDocument config = new XmlDocument();
+            config.Load(Path.Combine(workDir, "config.xml"));
+            Assert.Empty(config.GetElementsByTagName("name"));
+            Assert.Empty(config.GetElementsByTagName("icon"));
         }
     }
 }

@@ -76,8 +76,12 @@ namespace WidgetConverter.Tests
                 Click(form, "button2");
                 Dialogs.Find(form, "textBox1").Text = notes;
                 Click(form, "button2");
+                // detect takes a config file by its extension in any case
+                Dialogs.Find(form, "textBox1").Text = Write("EMPTY.TXT", "# nothing to convert\n");
+                Click(form, "button2");
                 Assert.Equal(new[] { Path.Combine(dir, "missing.wgt") + " is not a valid file",
-                    "Please check the file extension of the given file (.wgt - Opera Widget, .xml - iGoogle Gadget, .html or .xml - UWA Widget)." }, dialogs.Texts);
+                    "Please check the file extension of the given file (.wgt - Opera Widget, .xml - iGoogle Gadget, .html or .xml - UWA Widget).",
+                    "The widgetinput have to be specified by a path to a folder with widgets in the config file." }, dialogs.Texts);
             }
         }
     }

@@ -129,6 +129,28 @@ namespace WidgetConverter.Tests
         }
 
         [Fact]
+        public void CancelledQuestionKeepsTheReplacementItShowed()
+        {
+            string path = OperaWidget("origin.wgt", script: "var from = widget.originURL;\n");
+            using (new Dialogs((text, value) => text.Contains("widget.originURL") ? null : value))
+            {
+                new ConvertPrepare(path).prepareAndConvertSingle();
+            }
+            Assert.Equal("var from = widget.id;\n", ConvertedWidget()["main.js"]);
+        }
+
+        [Fact]
+        public void ScriptStartingWithXMLHttpRequestOrEndingOnACallAndPagesWithUpperCaseExtensionsConvert()
+        {
+            string path = OperaWidget("edges.wgt", script: "new XMLHttpRequest();\nvar go = widget.openURL\n", more: new[] { "HELP.HTML", "<html>\n<head>\n</head>\n<body>help</body>\n</html>\n" });
+            string workDir = Path.Combine(dir, "edges");
+            ConvertSilently(path, workDir);
+
+            Assert.Equal("new XMLHttpRequest();\nvar go = window.open\n", File.ReadAllText(Path.Combine(workDir, "main.js")));
+            Assert.Contains("src=\"operaSilentCompatibility.js\"", File.ReadAllText(Path.Combine(workDir, "HELP.HTML")));
+        }
+
+        [Fact]
         public void SilentModeStopsAtACallItCannotConvert()
         {
             string path = OperaWidget("attention.wgt", script: "function ring() {\n widget.getAttention();\n}\n");

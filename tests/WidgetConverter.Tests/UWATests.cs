@@ -49,7 +49,7 @@ namespace WidgetConverter.Tests
         }
 
         [Fact]
-        public void PageWithoutIconIsRefusedAndAScreenshotBecomesUwaScreenshot()
+        public void PageWithoutIconIsRefusedAndAScreenshotBecomesUwaScreenshotAndAllKeywordsAreKept()
         {
             using (Dialogs dialogs = new Dialogs())
             {
@@ -59,11 +59,12 @@ namespace WidgetConverter.Tests
 
             string workDir = Path.Combine(dir, "work");
             Directory.CreateDirectory(workDir);
-            new UWAWidgetConverter(UWAWidget("shot.html", meta: "<meta name=\"screenshot\" content=\"" + Png("shot.png", 200, 150) + "\" />\n"), workDir, true);
+            new UWAWidgetConverter(UWAWidget("shot.html", meta: "<meta name=\"screenshot\" content=\"" + Png("shot.png", 200, 150) + "\" />\n<meta name=\"keywords\" content=\"rain\" />\n"), workDir, true);
             XmlDocument config = new XmlDocument();
             config.Load(Path.Combine(workDir, "config.xml"));
             Assert.Equal("shot.png", ((XmlElement)config.GetElementsByTagName("screenshot", uwaNamespace)[0]).GetAttribute("src", uwaNamespace));
             Assert.True(File.Exists(Path.Combine(workDir, "shot.png")));
+            Assert.Equal("weather, forecast, rain", config.DocumentElement.GetAttribute("keywords", uwaNamespace));
             Assert.Contains("<meta name=\"screenshot\" content=\"shot.png\" />", File.ReadAllText(Path.Combine(workDir, "index.html")));
         }
     }
