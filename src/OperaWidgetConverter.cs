@@ -1459,7 +1459,7 @@ namespace Galnodex.Colorado
                 addFeature = true;
 
             // An occured changed is always changed, so is the replacement the user kept by aborting.
-            if (changed || text != text_backup)
+            if (changed || newText != string.Empty)
                 output = true;
 
             return output;
@@ -1503,7 +1503,6 @@ namespace Galnodex.Colorado
         private bool convertJSManualDelete(ref string text, int pos, string searchcode, string showtext, string newText, bool changed, string filename)
         {
             bool output = false;
-            string text_backup = text;
 
             if (newText != string.Empty)
                 text = text.Substring(0, pos) + newText + text.Substring((getJSEndOfFunction(text, pos, searchcode, filename) + 1), (text.Length - (getJSEndOfFunction(text, pos, searchcode, filename) + 1)));
@@ -1551,7 +1550,7 @@ namespace Galnodex.Colorado
                 addFeature = true;
 
             // An occured changed is always changed, so is the replacement the user kept by aborting.
-            if (changed || text != text_backup)
+            if (changed || newText != string.Empty)
                 output = true;
 
             return output;
